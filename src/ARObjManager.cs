@@ -475,8 +475,8 @@ public class ARObjManager : MonoBehaviour
                     SetWorldCenter(true);
 
                     _imageClick.objID = GetObjCaoZuoID();
-                    m_arObjUI._anhuiObjID = _imageClick.objID;
-                    m_arObjUI.DisPlayButton(m_arObjUI._anhuiObjID);
+                    m_arObjUI._dortavikObjID = _imageClick.objID;
+                    m_arObjUI.DisPlayButton(m_arObjUI._dortavikObjID);
                 }
             }
         }

@@ -1,0 +1,9 @@
+/// <summary>
+/// What VideoPlaybackScript_Alt reports to its load callback.
+/// </summary>
+public enum VideoPlayStat
+{
+    LoadSuccess,
+    LoadFailed,
+    ReadyToPlay
+}
