@@ -238,6 +238,12 @@ public static class Commands
         {
             return "TrackableBehaviour " + ((TrackableBehaviour)c).CurrentStatus;
         }
+        if (c is VideoPlaybackScript)
+        {
+            Texture movie = ((VideoPlaybackScript)c).GetMovieTexture();
+            return "VideoPlaybackScript enabled " + ((VideoPlaybackScript)c).enabled + ", IsPlaying " + ((VideoPlaybackScript)c).IsPlaying()
+                + ", texture " + (movie != null ? "shown" : "(none)");
+        }
         if (c is ARInfoPanelManager)
         {
             return "ARInfoPanelManager page " + Mat(((ARInfoPanelManager)c).m_CombineMat);
@@ -269,6 +275,11 @@ public static class Commands
         if (pp != Vector4.zero)
         {
             s += ", _PageProperties.z " + F(pp.z);
+        }
+        Vector4 uv = m.GetVector("_UVClipValue");
+        if (uv != Vector4.zero)
+        {
+            s += ", _UVClipValue (" + F(uv.x) + ", " + F(uv.y) + ")";
         }
         return s;
     }

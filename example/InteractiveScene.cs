@@ -103,7 +103,7 @@ public static class InteractiveScene
         c.name = name;
         for (int i = 0; i < statesAndTriggers.Length; i += 2)
         {
-            c.AddState(statesAndTriggers[i], i == 0 ? 1.0f : 2.0f);
+            c.AddState(statesAndTriggers[i], i == 0 ? 0.5f : 2.0f);
         }
         for (int i = 1; i < statesAndTriggers.Length; i += 2)
         {
@@ -122,7 +122,7 @@ public static class InteractiveScene
     {
         RuntimeAnimatorController c = new RuntimeAnimatorController();
         c.name = "RocketFlight";
-        c.AddState("idle", 1.0f, true);
+        c.AddState("idle", 0.5f, true);
         for (int n = 1; n <= 6; n++)
         {
             c.AddState("fly" + n, n == 1 ? 5.0f : 3.0f, n == 6);
@@ -139,7 +139,7 @@ public static class InteractiveScene
 
     static GameObject VacuumChamber()
     {
-        GameObject root = Assets.Go("TKMK", null);
+        GameObject root = Assets.Go("TKMKInteract", null);
         TKMKInteract tkmk = root.AddComponent<TKMKInteract>();
         Transform t = root.transform;
         tkmk.neizhenkong = Mesh("neizhenkong", t, new Vector3(0.0f, 0.0f, 1.0f)).transform;
@@ -158,7 +158,7 @@ public static class InteractiveScene
     /// </summary>
     static GameObject DPC()
     {
-        GameObject root = Assets.Go("DPC", null);
+        GameObject root = Assets.Go("DPCInteract", null);
         root.transform.localScale = Vector3.one * 20.0f;
         DPCInteract dpc = root.AddComponent<DPCInteract>();
         dpc._dpcAudios = Audios(root, 4.0f, "dpc_start", "dpc_move", "dpc_grow", "dpc_window", "dpc_down");
@@ -206,7 +206,7 @@ public static class InteractiveScene
     /// </summary>
     static GameObject Rocket()
     {
-        GameObject root = Assets.Go("HuoJian", null);
+        GameObject root = Assets.Go("HuoJianInteract", null);
         Transform t = root.transform;
         HuoJianInteract rocket = root.AddComponent<HuoJianInteract>();
         HuoJianVisable visable = root.AddComponent<HuoJianVisable>();
@@ -221,10 +221,10 @@ public static class InteractiveScene
         rocket.m_HuoJian2 = Mesh("LaunchPad", t, Vector3.zero).transform;
         Anim(rocket.m_HuoJian2.gameObject, Controller("LaunchPad", "idle", "open", "open", "close"));
 
-        GameObject body = Mesh("Rocket", t, new Vector3(0.0f, 0.2f, 0.0f));
+        GameObject body = Mesh("RocketBody", t, new Vector3(0.0f, 0.2f, 0.0f));
         Anim(body, FlightController());
         HuoJianAnimParticle stages = body.AddComponent<HuoJianAnimParticle>();
-        stages.HuoJianObjs = Row("Part", body.transform, 9, Vector3.zero, new Vector3(0.0f, 0.3f, 0.0f), false);
+        stages.HuoJianObjs = Row("RocketPart", body.transform, 9, Vector3.zero, new Vector3(0.0f, 0.3f, 0.0f), false);
         stages.m_WeinXingObjs = Row("Satellite", body.transform, 7, new Vector3(0.0f, 2.8f, 0.0f), new Vector3(0.0f, 0.05f, 0.0f), false);
         stages.m_fires = Particles(Row("Fire", body.transform, 6, Vector3.zero, new Vector3(0.0f, 0.5f, 0.0f), true));
         stages.m_smokes = Particles(Row("StageSmoke", body.transform, 4, Vector3.zero, new Vector3(0.0f, 0.3f, 0.0f), true));

@@ -1,5 +1,6 @@
 // Plain stand-in for the Unity engine's Resources and asynchronous operations, written for this
-// project: assets are the objects the host registers by path (UnityHost.RegisterResource).
+// project: assets are the objects the host registers by path (UnityHost.RegisterResource); an
+// unload of unused assets is only traced.
 using System;
 using System.Collections.Generic;
 
@@ -54,6 +55,7 @@ namespace UnityEngine
 
         public static AsyncOperation UnloadUnusedAssets()
         {
+            UnityHost.Trace("unused assets unloaded");
             return new AsyncOperation();
         }
     }

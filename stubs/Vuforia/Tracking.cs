@@ -146,6 +146,7 @@ namespace Vuforia
                 dataSet.m_Trackables.Add(tb);
             }
             m_Active.Add(dataSet);
+            UnityHost.Trace("data set activated: " + string.Join(", ", dataSet.m_TargetNames));
             return true;
         }
     }

@@ -32,6 +32,11 @@ namespace Vuforia
             UnityHost.ApplicationPaused += OnApplicationPaused;
         }
 
+        void OnEnable()
+        {
+            UnityHost.Trace("AR camera on");
+        }
+
         public void RegisterOnPauseCallback(Action<bool> callback)
         {
             m_PauseCallbacks.Add(callback);
