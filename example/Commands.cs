@@ -87,6 +87,8 @@ public static class Commands
         for (int i = 0; i < n; i++)
         {
             Touch[] touches = new List<Touch>(s_Fingers.Values).ToArray();
+            // In the order the fingers are numbered, as the phone lists them (the dictionary reuses freed slots).
+            Array.Sort(touches, (a, b) => a.fingerId.CompareTo(b.fingerId));
             UnityHost.SetTouches(touches);
             UnityHost.Step(FrameTime);
             foreach (Touch t in touches)
@@ -229,6 +231,10 @@ public static class Commands
         {
             Renderer r = (Renderer)c;
             return "Renderer enabled " + r.enabled + ", " + Mat(r.sharedMaterial);
+        }
+        if (c is Light)
+        {
+            return "Light intensity " + F(((Light)c).intensity);
         }
         if (c is ParticleSystem)
         {

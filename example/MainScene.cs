@@ -49,7 +49,9 @@ public static class MainScene
         ARObjPool pool = managerObj.AddComponent<ARObjPool>();
         managerObj.AddComponent<ARDataSetManager>();
 
+        // Inactive: a model loaded from Resources waits here unseen until the pool sets it up.
         pool.m_BackupRoot = Assets.Go("ARObjBackupRoot", null);
+        pool.m_BackupRoot.SetActive(false);
         pool.PrefabsForID = new GameObject[] { MissileModel(), TKMKModel() };
         UnityHost.RegisterResource("ARModel/DPC", DPCModel());
         UnityHost.RegisterResource("ARModel/HuoJian", HuoJianModel());

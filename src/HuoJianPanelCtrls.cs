@@ -59,6 +59,7 @@ public class HuoJianPanelCtrls : MonoBehaviour
     {
         id = _id;
         isShow = true;
+        isShowPanel = true;
 
         // Each call queues its own HidePanel eight seconds out, and earlier queued calls still
         // fire, so picking again within eight seconds hides on the first timer.

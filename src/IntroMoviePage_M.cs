@@ -132,6 +132,7 @@ public class IntroMoviePage_M : MonoBehaviour {
     void PreInit()
     {
         m_RT.DiscardContents();
+        frameskip = m_SkipFrame;
         m_VideoTex = GetComponent<VideoPlaybackScript_Alt>();
         m_VideoTex.UnloadMovie();
         m_VideoTex.SetMovieName(m_MovieName);

@@ -54,9 +54,12 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
 
-        /// <summary>Nothing is kept, so nothing to discard.</summary>
+        /// <summary>Whether a frame was copied in since the contents were last discarded.</summary>
+        internal bool m_HasFrame;
+
         public void DiscardContents()
         {
+            m_HasFrame = false;
         }
     }
 
@@ -224,8 +227,14 @@ namespace UnityEngine
 
     public static class Graphics
     {
+        /// <summary>No pixels are copied; the first copy into an empty target is traced (the picture appears).</summary>
         public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
+            if (!dest.m_HasFrame)
+            {
+                dest.m_HasFrame = true;
+                UnityHost.Trace("first frame copied into " + dest.name);
+            }
         }
     }
 
