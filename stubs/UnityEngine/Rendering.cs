@@ -233,7 +233,7 @@ namespace UnityEngine
             if (!dest.m_HasFrame)
             {
                 dest.m_HasFrame = true;
-                UnityHost.Trace("first frame copied into " + dest.name);
+                UnityHost.Trace("first frame copied into " + (string.IsNullOrEmpty(dest.name) ? "RenderTexture" : dest.name));
             }
         }
     }
