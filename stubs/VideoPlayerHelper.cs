@@ -9,7 +9,7 @@ using UnityEngine;
 
 public class VideoPlayerHelper
 {
-    public enum MediaType { ON_TEXTURE = 0, FULLSCREEN = 1, ON_TEXTURE_FULLSCREEN = 2 }
+    public enum MediaType { ON_TEXTURE = 0, FULLSCREEN = 1 }
 
     /// <summary>Every loaded state is declared before NOT_READY: the scripts compare with &lt;.</summary>
     public enum MediaState { READY, PLAYING, PLAYING_FULLSCREEN, PAUSED, STOPPED, REACHED_END, NOT_READY, ERROR }

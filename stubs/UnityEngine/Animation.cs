@@ -1,6 +1,6 @@
 // Plain stand-in for the Unity engine's animation, written for this project: legacy Animation with
 // clips that only have a name, a length and a wrap mode; Animator driven by a plain controller
-// description the host builds (states, trigger / int / exit transitions, events sent by name);
+// description the host builds (states, trigger and int transitions, events sent by name);
 // AnimationCurve with linear keys. Nothing is posed: only the clip times run with the frames.
 using System;
 using System.Collections;
@@ -90,21 +90,10 @@ namespace UnityEngine
             return States.GetEnumerator();
         }
 
-        public bool isPlaying
-        {
-            get { return States.Exists(s => s.m_Playing); }
-        }
-
         public bool IsPlaying(string name)
         {
             AnimationState s = this[name];
             return s != null && s.m_Playing;
-        }
-
-        /// <summary>Plays the first clip.</summary>
-        public bool Play()
-        {
-            return States.Count > 0 && Play(States[0].name);
         }
 
         /// <summary>Stops the others; a clip already playing goes on from its time.</summary>
@@ -134,14 +123,6 @@ namespace UnityEngine
         public void CrossFade(string name, float fadeLength)
         {
             Play(name);
-        }
-
-        public void Stop()
-        {
-            foreach (AnimationState s in States)
-            {
-                StopState(s);
-            }
         }
 
         private static void StopState(AnimationState s)
@@ -199,7 +180,6 @@ namespace UnityEngine
             public string Trigger;
             public string IntParam;
             public int IntValue;
-            public bool OnExit;
         }
 
         internal List<State> m_States = new List<State>();
@@ -219,12 +199,6 @@ namespace UnityEngine
         public void AddIntTransition(string from, string to, string paramName, int value)
         {
             m_Transitions.Add(new Transition { From = from, To = to, IntParam = paramName, IntValue = value });
-        }
-
-        /// <summary>Taken once the state has played through.</summary>
-        public void AddExitTransition(string from, string to)
-        {
-            m_Transitions.Add(new Transition { From = from, To = to, OnExit = true });
         }
 
         /// <summary>methodName is called on the Animator's behaviours when the state's time crosses time.</summary>
@@ -287,11 +261,6 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             m_Triggers.Add(name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            m_Triggers.Remove(name);
         }
 
         public void SetInteger(string name, int value)

@@ -18,15 +18,11 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         [SerializeField] private AudioClip m_Clip;
-        [SerializeField] private bool m_Loop;
-        [SerializeField] private float m_Volume = 1.0f;
         [SerializeField] private bool m_PlayOnAwake = true;
         private bool m_Playing;
         private float m_Time;
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public float volume { get { return m_Volume; } set { m_Volume = value; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
         public bool isPlaying { get { return m_Playing; } }
         public float time { get { return m_Time; } }
@@ -75,14 +71,7 @@ namespace UnityEngine
             m_Time += Time.deltaTime;
             if (m_Time >= m_Clip.length)
             {
-                if (m_Loop && m_Clip.length > 0.0f)
-                {
-                    m_Time %= m_Clip.length;
-                }
-                else
-                {
-                    Stop();
-                }
+                Stop();
             }
         }
     }

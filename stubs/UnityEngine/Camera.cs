@@ -15,7 +15,6 @@ namespace UnityEngine
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
 
         /// <summary>Width over height of the screen.</summary>

@@ -67,11 +67,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        WindowsEditor,
-        WindowsPlayer,
-        LinuxPlayer,
-        Android,
-        IPhonePlayer
+        Android
     }
 
     /// <summary>The host may point the paths anywhere; UnityHost.Reset puts them back.</summary>

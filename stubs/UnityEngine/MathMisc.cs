@@ -102,11 +102,6 @@ namespace UnityEngine
     {
         internal static System.Random s_Rng = new System.Random(1);
 
-        public static float Range(float min, float max)
-        {
-            return min + (float)s_Rng.NextDouble() * (max - min);
-        }
-
         public static int Range(int min, int max)
         {
             return max > min ? s_Rng.Next(min, max) : min;

@@ -29,7 +29,6 @@ namespace UnityEngine
         public float distance { get; internal set; }
         public Vector3 point { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public class Collider : Component

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, RGB565 = 7 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureFormat { RGBA32 = 4, RGB565 = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
+    public enum FilterMode { Point, Bilinear }
     public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
@@ -119,7 +119,6 @@ namespace UnityEngine
     {
         private Dictionary<int, Texture> m_Textures = new Dictionary<int, Texture>();
         private Dictionary<int, Vector4> m_Vectors = new Dictionary<int, Vector4>();
-        private Dictionary<int, float> m_Floats = new Dictionary<int, float>();
         private Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
 
         public Material()
@@ -132,7 +131,6 @@ namespace UnityEngine
             name = source.name;
             m_Textures = new Dictionary<int, Texture>(source.m_Textures);
             m_Vectors = new Dictionary<int, Vector4>(source.m_Vectors);
-            m_Floats = new Dictionary<int, float>(source.m_Floats);
             m_Colors = new Dictionary<int, Color>(source.m_Colors);
         }
 
@@ -161,16 +159,6 @@ namespace UnityEngine
             Vector4 v;
             m_Vectors.TryGetValue(id, out v);
             return v;
-        }
-
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-        public void SetFloat(int id, float value) { m_Floats[id] = value; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-        public float GetFloat(int id)
-        {
-            float f;
-            m_Floats.TryGetValue(id, out f);
-            return f;
         }
 
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
@@ -218,10 +206,6 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer
-    {
-    }
-
-    public class SkinnedMeshRenderer : Renderer
     {
     }
 

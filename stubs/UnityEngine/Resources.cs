@@ -17,7 +17,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return Time.frameCount >= m_DoneFrame; } }
-        public float progress { get { return isDone ? 1.0f : 0.0f; } }
     }
 
     public class ResourceRequest : AsyncOperation

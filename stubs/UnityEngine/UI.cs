@@ -77,11 +77,9 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Alpha = 1.0f;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = value; } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 }
 
@@ -89,9 +87,6 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        [SerializeField] private Color m_Color = Color.white;
-
-        public Color color { get { return m_Color; } set { m_Color = value; } }
     }
 
     public class Text : Graphic
@@ -134,9 +129,7 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        [SerializeField] private bool m_Interactable = true;
 
         public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
     }
 }

@@ -13,7 +13,7 @@ namespace Vuforia
 {
     public static class VuforiaUnity
     {
-        public enum StorageType { STORAGE_APP, STORAGE_APPRESOURCE, STORAGE_ABSOLUTE }
+        public enum StorageType { STORAGE_APP, STORAGE_APPRESOURCE }
     }
 
     public class TrackableBehaviour : MonoBehaviour

@@ -67,9 +67,7 @@ namespace Vuforia
         {
             FOCUS_MODE_NORMAL,
             FOCUS_MODE_TRIGGERAUTO,
-            FOCUS_MODE_CONTINUOUSAUTO,
-            FOCUS_MODE_INFINITY,
-            FOCUS_MODE_MACRO
+            FOCUS_MODE_CONTINUOUSAUTO
         }
 
         private static CameraDevice s_Instance;
@@ -131,7 +129,7 @@ namespace Vuforia
 
     public class VuforiaRenderer
     {
-        public enum RendererAPI { GL_20, GL_30, METAL, D3D11 }
+        public enum RendererAPI { GL_30, METAL }
 
         private static VuforiaRenderer s_Instance = new VuforiaRenderer();
 
