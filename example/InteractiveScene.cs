@@ -133,6 +133,7 @@ public static class InteractiveScene
         c.AddEvent("fly2", 0.5f, "HideYiJiHuoJian");
         c.AddEvent("fly2", 1.0f, "ErJiHuoJianFire");
         c.AddEvent("fly3", 2.0f, "HideJianTou");
+        c.AddEvent("fly4", 0.5f, "ErJiHuoJianFireStop");
         c.AddEvent("fly4", 1.0f, "HideErJiHuoJian");
         return c;
     }

@@ -63,7 +63,6 @@ public class HuoJianInteract : MonoBehaviour{
 		     
 		}
 		m_HuoJianAnim.InitState();
-		m_smoke.Stop();
 		_routeManager.StopWalk();
 		
 		InitAudios();
@@ -129,8 +128,8 @@ public class HuoJianInteract : MonoBehaviour{
 		// happens.
 		if(!isopen && stateInfo2.IsName("idle") && stateInfo2.normalizedTime > 1){
 			HJ2Animator.SetTrigger("open");
-			isopen = true;
 			yield return new WaitForSeconds(10);
+			isopen = true;
 		}
 		if(isopen){
 			HJ2Animator.SetTrigger("close");

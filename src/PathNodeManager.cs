@@ -82,7 +82,7 @@ public class PathNodeManager : MonoBehaviour
                        {
                            // Sorts ascending by F, so index 0 of the open list is always the
                            // lowest-F node.
-                           return A.m_F <= B.m_F ? -1 : 1;
+                           return A.m_F.CompareTo(B.m_F);
                        }
                        );
     }

@@ -39,6 +39,7 @@ public class RouteManager : MonoBehaviour
     public void StopWalk()
     {
         m_Stat = 0;
+        m_bInCaculation = false;
         StopAllCoroutines();
     }
 

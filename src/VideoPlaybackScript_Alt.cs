@@ -347,11 +347,11 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
         {
             mVideoPlayer.OnPause();
             mSeekPosition = mVideoPlayer.GetCurrentPosition();
-            // The position is read before Deinit tears the player down. mIsLoadOK is left true, so
-            // after resume Update runs Init and then goes straight to prepare without calling
-            // Load.
+            // The position is read before Deinit tears the player down. mIsLoadOK is cleared too, so
+            // after resume Update runs Init, then Load, then prepare, which seeks back to it.
             mVideoPlayer.Deinit();
             mIsInited = false;
+            mIsLoadOK = false;
             mIsPrepared = false;
             HandleStateChange(VideoPlayerHelper.MediaState.NOT_READY);
             mCurrentState = VideoPlayerHelper.MediaState.NOT_READY;

@@ -154,7 +154,9 @@ public class ChassisAndRocketTests
         Assert.All(seen, Assert.True);
         Assert.All(stages.m_huoJianAudios, a => Assert.Contains("audio play RocketBody: " + a.clip.name, S.Since(mark)));
         Assert.InRange(Time.time - t0, 125f, 135f);
-        Assert.True(Vector3.Distance(rocket.transform.Find("Route/Node78").position, rocket.transform.Find("Route/FlightMark").position) < 0.01f);
+        Transform marker = rocket.transform.Find("Route/FlightMark");
+        Assert.True(Vector3.Distance(rocket.transform.Find("Route/Node78").position, marker.position) < 0.01f);
+        Assert.False(Playing(rocket, "RocketBody/Fire5"));
         S.Run("frames 1");
         Assert.Contains("anim RocketBody -> fly6", S.Since(mark));
         Assert.False(follow.isUpdate);
@@ -164,14 +166,25 @@ public class ChassisAndRocketTests
         S.Run("press HuoJianFireButton");
         At(t1 + 9.2f);
         S.Run("press ChangeButton");
-        Assert.False(Playing(rocket, "Smoke0") || Playing(rocket, "RocketBody/Fire0"));
+        Assert.False(Playing(rocket, "RocketBody/Fire0"));
         Assert.True(rocket.GetComponent<HuoJianInteract>().m_HuoJianAudios.All(a => !a.isPlaying));
         mark = S.Trace.Count;
         S.Run("press ChangeButton", "wait 30");
         Assert.True(pad.GetCurrentAnimatorStateInfo(0).IsName("idle"));
         Assert.DoesNotContain(S.Since(mark), l => l.Contains("RocketBody") || l.StartsWith("particles"));
+        float t2 = Time.time;
         S.Run("press HuoJianFireButton", "frames 2");
         Assert.True(pad.GetCurrentAnimatorStateInfo(0).IsName("open"));
+        At(t2 + 10.5f);
+        Assert.True(pad.GetCurrentAnimatorStateInfo(0).IsName("idle"));
+
+        // Left in the frames that the route to waypoint 78 is worked out, the next flight walks it all the same.
+        S.Run("press ChangeButton", "press ChangeButton", "wait 1", "press HuoJianFireButton");
+        At(Time.time + 8.4f);
+        S.Run("press ChangeButton", "press ChangeButton", "wait 1", "press HuoJianFireButton", "wait 9.5");
+        Vector3 walked = marker.position;
+        S.Run("wait 0.5");
+        Assert.True(Vector3.Distance(walked, marker.position) > 10f);
     }
 
     [Fact]

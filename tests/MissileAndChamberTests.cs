@@ -153,7 +153,8 @@ public class MissileAndChamberTests
         Assert.Contains("first frame copied into MovieRT", SceneFixture.Since(mark));
         SceneFixture.Run("wait 0.2");
         Assert.Equal(0f, Y("MoviePanel"));
-        SceneFixture.Run("wait 1", "press MoviePauseButton", "wait 1");
+        // Sent to the background and back, the player loads the movie again.
+        SceneFixture.Run("wait 1", "press MoviePauseButton", "pause", "resume", "wait 1");
         mark = SceneFixture.Trace.Count;
         SceneFixture.Run("press MovieResumeButton", "wait 3.5");
         Assert.Contains("video play movie.mp4 from 1.4", SceneFixture.Since(mark));

@@ -174,6 +174,34 @@ public class StandaloneScriptsTests
     }
 
     [Fact]
+    public void RouteOnAGridWithEqualCostsIsShortestBetweenEveryPair()
+    {
+        SceneFixture.Start();
+        PathNodeManager manager = new GameObject("Grid").AddComponent<PathNodeManager>();
+        PathNodeClass[] w = manager.m_WayPoints = new PathNodeClass[78];
+        for (int i = 0; i < 64; i++)
+        {
+            w[i] = new GameObject("Cell" + i).AddComponent<PathNodeClass>();
+            w[i].transform.position = new Vector3(i % 8, i / 8, 0);
+            w[i].m_ID = i;
+        }
+        for (int i = 0; i < 64; i++)
+        {
+            w[i].m_ConnectNodes = Array.FindAll(new[] { i % 8 > 0 ? w[i - 1] : null, i % 8 < 7 ? w[i + 1] : null,
+                i >= 8 ? w[i - 8] : null, i < 56 ? w[i + 8] : null }, n => n != null);
+        }
+        SceneFixture.Run("frames 1");
+
+        for (int a = 0; a < 64; a++)
+        {
+            for (int b = 0; b < 64; b++)
+            {
+                Assert.Equal(Math.Abs(a % 8 - b % 8) + Math.Abs(a / 8 - b / 8) + 1, manager.ComputeRoute(a, b).Count);
+            }
+        }
+    }
+
+    [Fact]
     public void ResumeSetsTheCameraFocusAgain()
     {
         SceneFixture.Start();

@@ -297,6 +297,19 @@ namespace UnityEngine
             return info;
         }
 
+        /// <summary>As keepAnimatorStateOnDisable false: disabled or deactivated, it goes back to its default
+        /// state with its parameters and triggers cleared.</summary>
+        void OnDisable()
+        {
+            m_Ints.Clear();
+            m_Triggers.Clear();
+            if (m_State != null && m_State != m_Controller.m_States[0])
+            {
+                Enter(m_Controller.m_States[0]);
+            }
+            m_Time = 0.0f;
+        }
+
         private void Enter(RuntimeAnimatorController.State s)
         {
             m_State = s;
