@@ -57,6 +57,7 @@ public class ARDataSetManager : MonoBehaviour
 
         if (!dataSet.Load(dataSetPath, storageType))
         {
+            objectTracker.DestroyDataSet(dataSet, false);
             return false;
         }
 
@@ -100,6 +101,7 @@ public class ARDataSetManager : MonoBehaviour
         if (!dataSet.Load(dataSetPath))
         {
             Debug.LogError("Failed to load data set " + dataSetPath + ".");
+            objectTracker.DestroyDataSet(dataSet, false);
             return false;
         }
 

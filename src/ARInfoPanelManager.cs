@@ -141,7 +141,8 @@ public class ARInfoPanelManager : MutexPanelBase
     private void OpenPanelInstant_Core ()
     {
         RefreshPage();
-        m_ImgPanel.GetComponent<RectTransform>().localPosition = new Vector3(m_ShowPos.x, m_ShowPos.y, 0.0f);
+        m_InfoBg.GetComponent<RectTransform>().localPosition = new Vector3(m_ShowPos.x, m_ShowPos.y, 0.0f);
+        m_InfoBg.GetComponent<CanvasGroup>().alpha = 1.0f;
         ResetPoint();
         m_bInTransit = false;
         m_bShow = true;
@@ -191,6 +192,10 @@ public class ARInfoPanelManager : MutexPanelBase
     {
         RectTransform rectTrans = m_InfoBg.gameObject.GetComponent<RectTransform>();
         rectTrans.localPosition = new Vector3(m_HidePos.x, m_HidePos.y, 0.0f);
+        if (m_AnimType == 1)
+        {
+            rectTrans.GetComponent<CanvasGroup>().alpha = 0.0f;
+        }
         m_bInTransit = false;
         m_bShow = false;
         m_bCancelCoroutine = false;

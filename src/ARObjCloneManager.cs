@@ -51,6 +51,7 @@ public class ARObjCloneManager : MonoBehaviour {
     {
         yield return new WaitForSeconds(0.2f);
         m_Bomber = Instantiate(feijiPrefab, transform.localPosition, Quaternion.identity) as GameObject;
+        isHideBomber = false;
         m_Bomber.transform.forward = transform.parent.right;
         Vector3 cameraForward = transform.parent.transform.forward;
         // The camera forward is flattened onto the ground plane so the copy sits level, 4 units

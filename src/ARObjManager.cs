@@ -200,7 +200,7 @@ public class ARObjManager : MonoBehaviour
         {
             m_ConnectedObjScript[i].HoldARCamera();
         }
-        m_StopProcess = false;
+        m_StopProcess = true;
     }
     public void ReactiveAllObjs()
     {

@@ -232,6 +232,13 @@ public class ARObjPool : MonoBehaviour {
             {
                 yield return null;
             }
+            // Another request may have made the entry while this one waited; it is only
+            // re-referenced then.
+            if (m_CreatedARObj.ContainsKey(objinfo.m_TrackableName))
+            {
+                m_CreatedARObj[objinfo.m_TrackableName].RefObj(Time.time);
+                yield break;
+            }
             AddLoadingObj(objinfo.m_TrackableName);
             ARObjInstance objinstance = null;
 

@@ -189,6 +189,24 @@ public class ARObjScript : MonoBehaviour {
             }
             return -3;
         }
+        else if (order == 0)
+        {
+            // The default order tests this model's colliders: the nearest hit gives its index, and
+            // no hit gives -1.
+            RaycastHit hit;
+            float minlength = 1000000f;
+
+            for (int i = 0; i < m_ColliderLenght; i++)
+            {
+                if (m_Colliders[i].Raycast(ray, out hit, raylength) && hit.distance < minlength)
+                {
+                    minindex = i;
+                    minlength = hit.distance;
+                }
+            }
+            hitlength = minlength;
+            return minindex;
+        }
 
 
 

@@ -506,7 +506,7 @@ public class CenterCamScript : MonoBehaviour {
         // 0 at the nearest distance limit and 1 at the farthest; the limits must differ or this
         // divides by zero.
         float _centerRatio = (m_ViewVar.z - m_DistanceLimit_Current.x) / (m_DistanceLimit_Current.y - m_DistanceLimit_Current.x);
-        Vector3 centerposition = m_Center_Near_Current * (1.0f - _centerRatio) + m_Center_Far_Current + m_CenterModelRoot.transform.position;
+        Vector3 centerposition = m_Center_Near_Current * (1.0f - _centerRatio) + m_Center_Far_Current * _centerRatio + m_CenterModelRoot.transform.position;
 
         transform.position = centerposition + vecView;
         transform.LookAt(centerposition, new Vector3(0f, 1f, 0f));

@@ -40,6 +40,7 @@ public class DPCInteract : MonoBehaviour {
 	public void InitState(){
 		//增加交互
 		isChangeBig = 0;
+		_Scal = 0;
 		distance = 0;
 		_mapAlpha.isDisplay = 0;
 		_carAlpha.isDisplay = 0;

@@ -69,8 +69,9 @@ public class DPCMapManager : MonoBehaviour {
 		for(int i = 0; i < _count; i++){
 			if(i!=id-1){
 			  _colliderArr[i].gameObject.SetActive(false);
+			}else{
+			  _colliderArr[i].gameObject.SetActive(true);
 			}
-			_colliderArr[i].gameObject.SetActive(true);
 		}
 	}
 	

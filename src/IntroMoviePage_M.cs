@@ -78,6 +78,8 @@ public class IntroMoviePage_M : MonoBehaviour {
 
     public void StopMovie()
     {
+        m_bMoviePlaying = false;
+        canPause = false;
         m_VideoTex.StopPlayMovie();
         m_VideoTex.UnloadMovie();
         // Also stops StartMovie and MovieCoroutine so a later timer cannot call DeInit and

@@ -40,6 +40,7 @@ public class RouteManager : MonoBehaviour
     {
         m_Stat = 0;
         m_bInCaculation = false;
+        m_bWaitingNextStop = false;
         StopAllCoroutines();
     }
 

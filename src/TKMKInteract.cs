@@ -124,6 +124,8 @@ public class TKMKInteract : MonoBehaviour
 	void StopTwinkle(){
 		isRotate=false;
 		isEle=false;
+		_light02.intensity=0f;
+		_light.intensity=0f;
 		tkmkState=0;
 		neibu.gameObject.SetActive(false);
 		zhenkongRender.sharedMaterial.color=zhenkong1;
@@ -136,6 +138,8 @@ public class TKMKInteract : MonoBehaviour
 		_light02.intensity=0f;
 		_light.intensity=0f;
 		tkmkState=0;
+		zhenkongRender.sharedMaterial.color=zhenkong1;
+		xianquanRender.material.color=Color.red;
 		InitTitlePanels();
 		// CancelInvoke drops any pending StopTwinkle so it cannot fire after the reset.
 		CancelInvoke();

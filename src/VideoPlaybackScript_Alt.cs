@@ -308,9 +308,10 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
                     // Seek to the last stored position
                     if (mSeekPosition > 0.0f)
                     {
-                        // mSeekPosition is only written in OnApplicationPause and never reset, so
-                        // every later prepare seeks to the last paused spot.
+                        // mSeekPosition is written in OnApplicationPause and used once, so a later
+                        // prepare starts at 0.
                         mVideoPlayer.SeekTo(mSeekPosition);
+                        mSeekPosition = 0.0f;
                     }
                 }
                 else
@@ -364,6 +365,10 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
         {
             /* call deinit to free allocated memory inside video player */
             mVideoPlayer.Deinit();
+        }
+        if (mVideoTexture != null)
+        {
+            DestroyImmediate(mVideoTexture);
         }
     }
 

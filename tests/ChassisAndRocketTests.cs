@@ -225,6 +225,17 @@ public class ChassisAndRocketTests
         Assert.True(Vector3.Distance(node78.position, mark.position) < 0.01f);
         Assert.Contains("anim RocketBody -> fly6", S.Since(traceMark));
         Assert.False(follow.isUpdate);
+
+        // Stopped while a new destination is worked out, the next route still walks to its end.
+        route.OnClickNode(75);
+        route.OnClickNode(78);
+        S.Run("frames 2");
+        route.OnClickNode(77);
+        route.StopWalk();
+        route.OnClickNode(75);
+        route.OnClickNode(78);
+        S.Run("wait 5");
+        Assert.True(Vector3.Distance(node78.position, mark.position) < 0.01f);
     }
 
     [Fact]

@@ -78,6 +78,14 @@ public class MissileAndChamberTests
         Assert.True(bomber.gameObject.activeSelf);
         Assert.True((bomber.position - new Vector3(0, 0, -4)).magnitude < 0.01f);
         Assert.False(SceneFixture.Find("PatternPage").activeSelf);
+
+        // A bomber made again after a hide can be hidden as well.
+        ARObjCloneManager clones = SceneFixture.Get<ARObjCloneManager>("CloneManager");
+        clones.HideBomber();
+        clones.CloneMissile();
+        SceneFixture.Run("wait 0.3");
+        clones.HideBomber();
+        Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "Bomber(Clone)" && t.gameObject.activeSelf);
     }
 
     [Fact]
@@ -139,6 +147,7 @@ public class MissileAndChamberTests
                 || SceneFixture.Find("TitlePanel2").activeSelf || SceneFixture.Find("neibu").activeSelf);
         }
         Assert.Equal(65f, Y("Btn1"));
+        Assert.Equal(0f, SceneFixture.Get<Light>("light").intensity + SceneFixture.Get<Light>("light02").intensity);
 
         // The movie: panel in over 0.4 s, first frame m_SkipFrame frames after play, pause and go on.
         int mark = SceneFixture.Trace.Count;
@@ -164,8 +173,10 @@ public class MissileAndChamberTests
         // Closed early, no timer is left to act later.
         SceneFixture.Run("press TKMKMovieButton", "wait 1", "press MovieCloseButton", "wait 0.5");
         Assert.Equal(720f, Y("MoviePanel"));
-        SceneFixture.Run("press TKMKMovieButton", "wait 4.7");
+        // A card seen just before the movie starts is dropped while the models are held.
+        SceneFixture.Run("card Missile on", "frames 1", "press TKMKMovieButton", "wait 4.7", "card Missile off");
         Assert.Equal(0f, Y("MoviePanel"));
+        Assert.True(gyroCam.gameObject.activeSelf);
 
         // Leaving mid-stage resets the chamber; no stage timer fires afterwards.
         SceneFixture.Run("wait 1", "press Btn1", "wait 1", "press ChangeButton", "wait 5");

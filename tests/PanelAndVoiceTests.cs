@@ -262,6 +262,10 @@ public class PanelAndVoiceTests
         Assert.Equal(0, manager.OpenInfoPanel());
         Run("wait 1");
         Assert.Equal(250f, X("InfoBg"));
+        // An instant open puts the whole panel at its shown place, its page where it was.
+        SceneFixture.Get<ARInfoPanelManager>("ARManager").OpenPanelInstant();
+        Assert.Equal(-300f, X("InfoBg"));
+        Assert.Equal(0f, X("InfoPanel"));
         Assert.Equal(1, manager.OpenInfoPanel());
     }
 

@@ -68,6 +68,15 @@ public class StandaloneScriptsTests
         alt.SetMovieName("movie.mp4", (stat, w, h, len) => calls.Add(stat + " " + w + " " + h + " " + len));
         SceneFixture.Run("frames 3");
         Assert.Equal(new[] { "LoadSuccess 0 0 0", "ReadyToPlay 640 360 10" }, calls);
+
+        // Back from the background it goes on at its place; a movie set after that starts at 0.
+        alt.StartPlayMovie();
+        SceneFixture.Run("wait 2", "pause", "resume", "frames 3");
+        Assert.Equal(2f, alt.VideoPlayer.GetCurrentPosition(), 1);
+        alt.UnloadMovie();
+        alt.SetMovieName("movie.mp4");
+        SceneFixture.Run("frames 3");
+        Assert.Equal(0f, alt.VideoPlayer.GetCurrentPosition());
     }
 
     [Fact]

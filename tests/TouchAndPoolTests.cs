@@ -129,6 +129,10 @@ public class TouchAndPoolTests
         SceneFixture.Run("tap 870 360");
         Assert.Contains("fire", Playing("MissileModel(Clone)"));
         Assert.Equal(1, Singleton<Toolbox>.Instance.GetLocale());
+
+        // The chassis car's own colliders take the tap: its chassis (collider 0) in idle plays act0.
+        SceneFixture.Run("card Missile off", "card DPC on 0 0 20", "wait 2", "tap 600 360");
+        Assert.Contains("dpc_act0", Playing("DPCModel(Clone)"));
     }
 
     static int Cleans(int mark)
@@ -193,6 +197,9 @@ public class TouchAndPoolTests
         Assert.Equal(1.0f, view.x, 2);
         Assert.Equal(0.6f, view.y, 2);
         Assert.Equal(16.0f, view.z, 2);
+        // It looks at the near centre (0, 1, 0) and the far one (0, 3, 0) weighted 14:4 by distance.
+        float height = SceneFixture.Find("CenterCam").transform.position.y - SceneFixture.Find("CenterModelRoot").transform.position.y;
+        Assert.Equal(1.0f + 2.0f * 4.0f / 18.0f + 16.0f * Mathf.Sin(0.6f), height, 2);
         Drag("600 700", "600 60");
         Assert.Equal(1.2f, CenterView().y, 2);
         Drag("600 60", "600 700");
@@ -258,5 +265,13 @@ public class TouchAndPoolTests
         SceneFixture.Run("frames 1");
         Assert.True(car == null && chamber == null);
         Assert.Same(missile, pool.GetARObjInstance(dummy("Missile")));
+
+        // A model made while a load waits for a clean is only taken up by that load; cleaning goes on.
+        int mark = SceneFixture.Trace.Count;
+        pool.CleanUnuseRes();
+        pool.StartCoroutine(pool.WaitLoadResource(dummy("DPC")));
+        pool.GetARObjInstance(dummy("DPC"));
+        SceneFixture.Run("wait 6");
+        Assert.Equal(2, Cleans(mark));
     }
 }

@@ -125,10 +125,19 @@ namespace Vuforia
     public class ObjectTracker : Tracker
     {
         internal List<DataSet> m_Active = new List<DataSet>();
+        private List<DataSet> m_Created = new List<DataSet>();
 
         public DataSet CreateDataSet()
         {
-            return new DataSet();
+            DataSet dataSet = new DataSet();
+            m_Created.Add(dataSet);
+            return dataSet;
+        }
+
+        /// <summary>Drops a data set this tracker made; an active one is refused.</summary>
+        public bool DestroyDataSet(DataSet dataSet, bool destroyTrackables)
+        {
+            return !m_Active.Contains(dataSet) && m_Created.Remove(dataSet);
         }
 
         /// <summary>Makes one GameObject with a TrackableBehaviour per image target.</summary>
