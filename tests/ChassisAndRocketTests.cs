@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using S = SceneFixture;
 
-/// <summary>Issue 6: the chassis car (DPC) and rocket modes, and the rules they rest on.</summary>
+/// <summary>The chassis car (DPC) and rocket modes, and the rules they rest on.</summary>
 public class ChassisAndRocketTests
 {
     // Screen points of the map's anchors 6 and 16 and of the grown car, seen from GyroCam at the origin.
@@ -39,7 +39,7 @@ public class ChassisAndRocketTests
     }
 
     [Fact]
-    public void J14_ChassisCarDrivesToATappedAnchorThenGrowsAndOpens()
+    public void ChassisCarDrivesToATappedAnchorThenGrowsAndOpens()
     {
         Enter("DPC", Quaternion.identity);
         GameObject dpc = S.Find("DPCInteract(Clone)");
@@ -106,7 +106,7 @@ public class ChassisAndRocketTests
     }
 
     [Fact]
-    public void J15_RocketFliesItsRouteStaysInTheSkyAndLeavingResetsIt()
+    public void RocketFliesItsRouteStaysInTheSkyAndLeavingResetsIt()
     {
         Enter("HuoJian", Quaternion.Euler(-30f, 40f, 0f));
         Camera cam = S.Get<Camera>("GyroCam");

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 6: entering and leaving a mode, the missile mode and the vacuum chamber with its movie.</summary>
+/// <summary>Entering and leaving a mode, the missile mode and the vacuum chamber with its movie.</summary>
 public class MissileAndChamberTests
 {
     /// <summary>Phone upright, the card seen and lost: its model is in the centre view.</summary>

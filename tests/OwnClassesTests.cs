@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Rules of the scripts' own classes that the jobs rest on.</summary>
+/// <summary>Rules of the scripts' own classes that the modes and views rest on.</summary>
 public class OwnClassesTests
 {
     static Touch T(int id, float x, float y, TouchPhase phase)

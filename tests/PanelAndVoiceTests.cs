@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Vuforia;
 using Xunit;
 
-/// <summary>Issue 5: info panel, language, voice and camera buttons, help pages, notices.</summary>
+/// <summary>Info panel, language, voice and camera buttons, help pages, notices.</summary>
 public class PanelAndVoiceTests
 {
     static float X(string name) { return SceneFixture.Find(name).transform.localPosition.x; }

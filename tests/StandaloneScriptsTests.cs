@@ -4,7 +4,7 @@ using UnityEngine;
 using Vuforia;
 using Xunit;
 
-/// <summary>Issue 7: the scripts no other script calls, and pause handling.</summary>
+/// <summary>The scripts no other script calls, and pause handling.</summary>
 public class StandaloneScriptsTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using Vuforia;
 using Xunit;
 
-/// <summary>The start issue's jobs: start-up, scanning a card, losing it.</summary>
+/// <summary>Start-up, scanning a card, losing it.</summary>
 public class StartTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Act = ARObjLogicClass.ClickAction;
 
-/// <summary>Issue 4: touches on the models, the centre view's gestures, the model pool.</summary>
+/// <summary>Touches on the models, the centre view's gestures, the model pool.</summary>
 public class TouchAndPoolTests
 {
     static float Yaw(string model)
@@ -39,7 +39,7 @@ public class TouchAndPoolTests
     }
 
     [Fact]
-    public void J4_DragInTheARViewTurnsTheModel()
+    public void DragInTheARViewTurnsTheModel()
     {
         SceneFixture.Start();
         SceneFixture.Run("card Missile on", "wait 1");
@@ -55,7 +55,7 @@ public class TouchAndPoolTests
     }
 
     [Fact]
-    public void J5_CentreViewOrbitsPinchesShiftsAndDropsTheTouchOnASwitch()
+    public void CentreViewOrbitsPinchesShiftsAndDropsTheTouchOnASwitch()
     {
         SceneFixture.Start();
         SceneFixture.Run("card Missile on", "wait 1", "card Missile off", "wait 1");
@@ -98,7 +98,7 @@ public class TouchAndPoolTests
     }
 
     [Fact]
-    public void J6_TapsOnTheChamberAndTheMissile()
+    public void TapsOnTheChamberAndTheMissile()
     {
         SceneFixture.Start();
         SceneFixture.Run("press LocaleButton0", "card TKMK on 0 0 20", "wait 2");
@@ -141,7 +141,7 @@ public class TouchAndPoolTests
     }
 
     [Fact]
-    public void J11_PoolMakesEachModelOnceWaitsForItsLoadAndCleans()
+    public void PoolMakesEachModelOnceWaitsForItsLoadAndCleans()
     {
         SceneFixture.Start();
         int mark = SceneFixture.Trace.Count;
