@@ -57,20 +57,20 @@ public class ARInfoPanelManager : MutexPanelBase
     /// </summary>
     private void Awake ()
     {
-        Vector3 validPos;
+        Vector3 panelPos;
         if (m_AnimType == 0)
         {
-            validPos = m_InfoBg.GetComponent<RectTransform>().localPosition;
-            m_HidePos = new Vector2(validPos.x, validPos.y);
+            panelPos = m_InfoBg.GetComponent<RectTransform>().localPosition;
+            m_HidePos = new Vector2(panelPos.x, panelPos.y);
         }
         else
         {
             m_InfoBg.GetComponent<CanvasGroup>().alpha = 0.0f;
-            validPos = m_InfoBg.GetComponent<RectTransform>().localPosition;
-            validPos.x = m_MiddlePos.x;
-            validPos.y = m_MiddlePos.y;
-            m_InfoBg.GetComponent<RectTransform>().localPosition = validPos;
-            m_HidePos = new Vector2(validPos.x, validPos.y);
+            panelPos = m_InfoBg.GetComponent<RectTransform>().localPosition;
+            panelPos.x = m_MiddlePos.x;
+            panelPos.y = m_MiddlePos.y;
+            m_InfoBg.GetComponent<RectTransform>().localPosition = panelPos;
+            m_HidePos = new Vector2(panelPos.x, panelPos.y);
         }
     }
 
@@ -99,7 +99,7 @@ public class ARInfoPanelManager : MutexPanelBase
         CreateBlackTitle();
         m_ImgPanel.texture = m_RT;
 
-        // GetTouchRect moved the parent to the show position, so the panel is put back at the
+        // GetTouchRect moved the panel to the show position, so the panel is put back at the
         // hidden position here.
         ClosePanelInstant_Core();
         m_CurrentLocale = Toolbox.Instance.GetLocale();
@@ -129,7 +129,7 @@ public class ARInfoPanelManager : MutexPanelBase
 
     private void CreateBlackTitle()
     {
-        m_InfoTitleImg.GetComponent<Image>().sprite = Sprite.Create(m_BlankTex,
+        m_InfoTitleImg.sprite = Sprite.Create(m_BlankTex,
             new Rect(0.0f, 0.0f, m_BlankTex.width, m_BlankTex.height), new Vector2(0.5f, 0.5f));
     }
 
@@ -190,7 +190,7 @@ public class ARInfoPanelManager : MutexPanelBase
 
     private void ClosePanelInstant_Core()
     {
-        RectTransform rectTrans = m_InfoBg.gameObject.GetComponent<RectTransform>();
+        RectTransform rectTrans = m_InfoBg.GetComponent<RectTransform>();
         rectTrans.localPosition = new Vector3(m_HidePos.x, m_HidePos.y, 0.0f);
         if (m_AnimType == 1)
         {
@@ -340,8 +340,7 @@ public class ARInfoPanelManager : MutexPanelBase
 
     private float ComputeValue (float start, float end, float ratio)
     {
-        float range = end - start;
-        return start + ratio * range;
+        return start + ratio * (end - start);
     }
 
     /// <summary>
@@ -354,7 +353,7 @@ public class ARInfoPanelManager : MutexPanelBase
         m_bShow = true;
         m_bInTransit = true;
 
-        RectTransform recttran = m_InfoBg.gameObject.GetComponent<RectTransform>();
+        RectTransform recttran = m_InfoBg.GetComponent<RectTransform>();
         m_StartTime = Time.time;
         float ratio = 0.0f;
         float curvevalue = 0.0f;
@@ -427,7 +426,7 @@ public class ARInfoPanelManager : MutexPanelBase
 
         // Drops any held touch now so no drag scrolls the page while it leaves.
         ResetPoint();
-        RectTransform recttran = m_InfoBg.gameObject.GetComponent<RectTransform>();
+        RectTransform recttran = m_InfoBg.GetComponent<RectTransform>();
         m_StartTime = Time.time;
         float ratio = 0.0f;
         float curvevalue = 0.0f;
@@ -623,16 +622,16 @@ public class ARInfoPanelManager : MutexPanelBase
 
     private void GetTouchRect ()
     {
-        // Puts the panel parent at the show position so touches are tested against the opened
+        // Puts the panel at the show position so touches are tested against the opened
         // panel.
-        RectTransform validRect = m_InfoBg.GetComponentInParent<RectTransform>();
-        validRect.localPosition = new Vector3(m_ShowPos.x, m_ShowPos.y, 0.0f);
+        RectTransform panelRect = m_InfoBg.GetComponentInParent<RectTransform>();
+        panelRect.localPosition = new Vector3(m_ShowPos.x, m_ShowPos.y, 0.0f);
 
         // Offsets are scaled by screen height against a 720 reference, on both axes, to match a
         // height-scaled canvas. At 1080 high the factor is 1.5.
         float baseScreenHeight = 720f;
-        float screenWidth = System.Convert.ToSingle(Screen.width);
-        float screenHeight = System.Convert.ToSingle(Screen.height);
+        float screenWidth = Screen.width;
+        float screenHeight = Screen.height;
         float yscale = screenHeight / baseScreenHeight;
 
         float minAnchorX = m_InfoBg.GetComponent<RectTransform>().anchorMin.x * screenWidth;

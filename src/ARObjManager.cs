@@ -82,27 +82,27 @@ public class ARObjManager : MonoBehaviour
         m_initState = -1;
         VuforiaBehaviour.Instance.RegisterOnPauseCallback(OnPaused);
 
-        Rect temp_rect = new Rect();
+        Rect inputRect = new Rect();
         // Offsets are given for a 720-pixel-high layout and scaled by screen height. At 1280x720
         // the input area is x 120, width 1035. At 2560x1440 it is x 240, width 2070.
-        temp_rect.width = Screen.width - 245.0f * (Screen.height / 720.0f);
-        temp_rect.height = Screen.height;
-        temp_rect.x = 120.0f * (Screen.height / 720.0f);
-        temp_rect.y = 0;
+        inputRect.width = Screen.width - 245.0f * (Screen.height / 720.0f);
+        inputRect.height = Screen.height;
+        inputRect.x = 120.0f * (Screen.height / 720.0f);
+        inputRect.y = 0;
 
         // All three processors get the same rectangle, so AR rotation, centre-camera control and
         // panel touches share one input area.
-        m_TouchEventProcessor.SetInputRect(temp_rect);
-        m_CenterCamScript.SetInputRect(temp_rect);
-        m_ARTouchProcessor.SetInputRect(temp_rect);
+        m_TouchEventProcessor.SetInputRect(inputRect);
+        m_CenterCamScript.SetInputRect(inputRect);
+        m_ARTouchProcessor.SetInputRect(inputRect);
 
         // The centre camera takes no touches until a model is moved into it.
         m_CenterCamScript.DisableEvent();
 
         SetWorldCenter(false);
 
-        // The mute button starts below the visible area; StopARVoive and ReplayARVoice swap it
-        // with voiceButton.
+        // stopVoiceButton, shown while the voice is stopped, starts below the visible area;
+        // StopARVoive and ReplayARVoice swap it with voiceButton.
         stopVoiceButton.transform.localPosition = new Vector3(stopVoiceButton.transform.localPosition.x, -200f, stopVoiceButton.transform.localPosition.z);
 
     }
@@ -152,7 +152,7 @@ public class ARObjManager : MonoBehaviour
                 if (m_ObjMapping.ContainsKey(tb.TrackableName))
                 {
                     tb.gameObject.name = tb.TrackableName;
-                    GameObject tempObj = (GameObject)Instantiate(DummyPrefabsForID[m_ObjMapping[tb.TrackableName]]);
+                    GameObject tempObj = Instantiate(DummyPrefabsForID[m_ObjMapping[tb.TrackableName]]);
 
                     ARObjDummy dummyScript = tempObj.GetComponent<ARObjDummy>();
                     dummyScript.Init(tb, this, m_ConnectedObjScript.Count, this.GetComponent<ARObjPool>());
@@ -320,9 +320,9 @@ public class ARObjManager : MonoBehaviour
         else
         {
             float fRotate = m_ARTouchProcessor.ProcessYRotate(ref m_TouchEventProcessor.m_PointEvents);
-            int temp_index = GetLastDispModel();
-            if (temp_index >= 0)
-                m_ConnectedObjScript[temp_index].RotateYAxi(fRotate);
+            int lastDispIndex = GetLastDispModel();
+            if (lastDispIndex >= 0)
+                m_ConnectedObjScript[lastDispIndex].RotateYAxi(fRotate);
         }
 
         
@@ -497,10 +497,10 @@ public class ARObjManager : MonoBehaviour
                 return m_LastDetectIndex;
             else
             {
-                int tempResult = -1;
-                foreach (int temp in m_DetectedIndexSet)
-                    tempResult = temp;
-                return tempResult;
+                int lastIndex = -1;
+                foreach (int index in m_DetectedIndexSet)
+                    lastIndex = index;
+                return lastIndex;
             }
         }
         return m_LastDetectIndex;
@@ -555,7 +555,7 @@ public class ARObjManager : MonoBehaviour
     public bool IsInfoPanelOpened()
     {
         // Open only when IsPanelShow returns more than 1.
-        return (m_PanelManager.IsPanelShow(m_ARInfoPanelIndex)>1 ? true : false);
+        return m_PanelManager.IsPanelShow(m_ARInfoPanelIndex)>1;
     }
     public void AttachInfoPanel(ARObjInfoPanel panel)
     {

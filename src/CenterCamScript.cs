@@ -89,12 +89,12 @@ public class CenterCamScript : MonoBehaviour {
     }
     void Update()
     {
-        Vector3 ea = m_DestViewVar - m_ViewVar;
+        Vector3 step = m_DestViewVar - m_ViewVar;
         // Per-frame speed cap, so each component moves at most m_ViewSpeedLimit per second, e.g.
         // 40 units of distance per second.
         m_TempSpeedLimit = m_ViewSpeedLimit * Time.deltaTime;
-        ClampVector(ref ea, ref m_TempSpeedLimit);
-        m_ViewVar += ea;
+        ClampVector(ref step, ref m_TempSpeedLimit);
+        m_ViewVar += step;
         // Wraps the current pan into [0, 2π) and shifts the target by the same amount so the
         // remaining difference is kept.
         m_DestViewVar.x += AdjustAngleRange(ref m_ViewVar.x);
@@ -331,8 +331,7 @@ public class CenterCamScript : MonoBehaviour {
                 m_PointStat = -1;
                 m_PointerDistance = -1;
                 m_DestViewVar = m_ViewVar;
-                int _tempCode = ProcessPointer_1(ref pointEvents);
-                if (_tempCode == 0)
+                if (ProcessPointer_1(ref pointEvents) == 0)
                 {
                     return 2;
                 }
@@ -354,8 +353,7 @@ public class CenterCamScript : MonoBehaviour {
                 m_PointStat = -1;
                 m_PointerDistance = -1;
                 m_DestViewVar = m_ViewVar;
-                int _tempCode = ProcessPointer_1(ref pointEvents);
-                if (_tempCode == 0)
+                if (ProcessPointer_1(ref pointEvents) == 0)
                 {
                     return 2;
                 }
@@ -432,8 +430,7 @@ public class CenterCamScript : MonoBehaviour {
             }
             if (m_SubState == 0)//to state0
             {
-                int _tempCode = ProcessPointer_1(ref pointEvents);
-                if (_tempCode == 0)
+                if (ProcessPointer_1(ref pointEvents) == 0)
                 {
                     return 2;
                 }
@@ -472,7 +469,7 @@ public class CenterCamScript : MonoBehaviour {
         {
             // Computed only on the first call and reused, so later screen size changes are
             // ignored.
-            m_ScreenAvgSize = (float)(Screen.width + Screen.height) * 0.5f;
+            m_ScreenAvgSize = (Screen.width + Screen.height) * 0.5f;
         }
 
         m_PanModifyVars.x = LerpFloat(ref m_PanModifyVarRange, panspeed);
