@@ -10,7 +10,7 @@ public class ARObjDummy : MonoBehaviour
 	public int					m_PrefabIndex;				// The AR Object index in Resources/ARModel folder
 	public float				m_DelayTime					= 1.0f;		// delay duration; before release an AR object
 	public int					m_OpeningParticleIndex		= -1;
-	public bool					m_LoadRes					= false;	// is the resource loaded
+	public bool					m_LoadRes					= false;	// load the model from Resources at m_ResPath
 	public bool					m_CenterScreen				= true;		// Put the object in center screen when activated
 	#endregion
 
@@ -184,7 +184,7 @@ public class ARObjDummy : MonoBehaviour
 		this.transform.localScale		= Vector3.one;
 	}
 	
-	// called by ARObjManager.Step()
+	// called by ARObjManager.ProcessModify()
 	public void SetVisble( bool bVis )
 	{
 		// check if already visible or not

@@ -36,7 +36,7 @@ public class ARObjPool : MonoBehaviour {
 		public float m_RefTime;
         public string m_Name;
 
-        private string m_ObjName = null;
+        private string m_ResPath = null;
         private bool m_bLoading = false;
         // 0 -- gameobj 
         // 1 -- res
@@ -53,14 +53,14 @@ public class ARObjPool : MonoBehaviour {
             m_LoadType = 0;
         }
 
-        public ARObjInstance(string ObjName, float time, string idname)
+        public ARObjInstance(string resPath, float time, string idname)
         {
             m_GameObj = null;
             m_bInUse = true;
             m_InstanceScript = null;
             m_RefTime = time;
             m_Name = idname;
-            m_ObjName = ObjName;
+            m_ResPath = resPath;
             m_bLoading = false;
             m_LoadType = 1;
         }
@@ -72,7 +72,7 @@ public class ARObjPool : MonoBehaviour {
 		}
 
         /// <summary>
-        /// Starts the async load only once per instance. When the asset is missing, m_GameObj stays
+        /// Starts the async load unless one is running. When the asset is missing, m_GameObj stays
         /// null and GetLoadStat reports -1 so callers drop the entry or retry.
         /// </summary>
         public IEnumerator WaitLoadComplete(GameObject connectRoot)
@@ -81,7 +81,7 @@ public class ARObjPool : MonoBehaviour {
             if (!m_bLoading && m_LoadType == 1)
             {
                 m_bLoading = true;
-                ResourceRequest rr = Resources.LoadAsync(m_ObjName);
+                ResourceRequest rr = Resources.LoadAsync(m_ResPath);
                 yield return rr;
 
                 Object obj = rr.asset;
@@ -202,10 +202,10 @@ public class ARObjPool : MonoBehaviour {
 	{
 		if ( m_CreatedARObj.ContainsKey ( objinfo.m_TrackableName ) )
 		{
-            int ret = m_CreatedARObj[objinfo.m_TrackableName].GetLoadStat();
+            int stat = m_CreatedARObj[objinfo.m_TrackableName].GetLoadStat();
             // A failed load is removed outright, so the next request builds a fresh entry instead
             // of reusing a dead one.
-            if( ret < 0)
+            if( stat < 0)
             {
                 m_CreatedARObj.Remove(objinfo.m_TrackableName);
                 return;
@@ -240,9 +240,7 @@ public class ARObjPool : MonoBehaviour {
                 yield break;
             }
             AddLoadingObj(objinfo.m_TrackableName);
-            ARObjInstance objinstance = null;
-
-            objinstance = new ARObjInstance(objinfo.m_ResPath, Time.time, objinfo.m_TrackableName);
+            ARObjInstance objinstance = new ARObjInstance(objinfo.m_ResPath, Time.time, objinfo.m_TrackableName);
 
             // Evicts before Add so that the new pending entry cannot be chosen; it is marked in
             // use anyway.
@@ -368,10 +366,10 @@ public class ARObjPool : MonoBehaviour {
 			return null;
 		}
 
-		ARObjInstance objinstance2 = new ARObjInstance ( PrefabsForID[objinfo.m_PrefabIndex], objinfo.m_ConnectRootObj, objinfo.m_ID, Time.time, objinfo.m_TrackableName );
-        m_CreatedARObj.Add ( objinfo.m_TrackableName, objinstance2 );
+		ARObjInstance prefabInstance = new ARObjInstance ( PrefabsForID[objinfo.m_PrefabIndex], objinfo.m_ConnectRootObj, objinfo.m_ID, Time.time, objinfo.m_TrackableName );
+        m_CreatedARObj.Add ( objinfo.m_TrackableName, prefabInstance );
 
-		return objinstance2.m_InstanceScript;
+		return prefabInstance.m_InstanceScript;
 	}
 
 	/// <summary>

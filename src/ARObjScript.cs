@@ -59,7 +59,7 @@ public class ARObjScript : MonoBehaviour {
 	}
 
 	// used for cached obj
-	public void Reset( int existType, GameObject oriGameobj, int id)
+	public void Reset( int existType, GameObject parentNode, int id)
 	{
 		m_transform = transform;
 		m_ColliderLenght = m_ColliderObjs.Length;
@@ -104,7 +104,7 @@ public class ARObjScript : MonoBehaviour {
 		}
 
         
-        m_transform.SetParent( oriGameobj.transform );
+        m_transform.SetParent( parentNode.transform );
         m_transform.localPosition = Vector3.zero;
         m_transform.localRotation = Quaternion.identity;
         m_transform.localScale = Vector3.one;

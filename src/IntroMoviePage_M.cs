@@ -57,21 +57,21 @@ public class IntroMoviePage_M : MonoBehaviour {
         }
     }
 
-    private void FitScreen(float _screenAsp)
+    private void FitScreen(float screenAsp)
     {
         // m_MovieHight must be nonzero or the aspect becomes infinite or NaN.
-        float _videoAsp = Convert.ToSingle(m_MovieWidth) / Convert.ToSingle(m_MovieHight);
+        float videoAsp = m_MovieWidth / m_MovieHight;
         // Shrink only the axis where the video is narrower, e.g. a 4:3 video on a 16:9 screen
         // scales x to 1.333/1.778 = 0.75 and keeps y at 1.
-        if (_videoAsp < _screenAsp)
+        if (videoAsp < screenAsp)
         {
             GetComponent<RectTransform>().localScale = new Vector3(
-                _videoAsp / _screenAsp, 1, 1);
+                videoAsp / screenAsp, 1, 1);
         }
         else
         {
             GetComponent<RectTransform>().localScale = new Vector3(
-                1, _screenAsp / _videoAsp, 1);
+                1, screenAsp / videoAsp, 1);
         }
     }
 
@@ -91,7 +91,6 @@ public class IntroMoviePage_M : MonoBehaviour {
     {
         m_bMoviePlaying = false;
         m_VideoTex.StopPlayMovie();
-        m_bMoviePlaying = false;
         m_VideoTex.UnloadMovie();
         //reset
         canPause = false;

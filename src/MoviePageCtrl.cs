@@ -3,13 +3,12 @@ using UnityEngine.UI;
 using System.Collections;
 
 /// <summary>
-/// Slides the movie panel in and out on local y and starts or stops the intro movie; isHide is true
-/// while the panel is shown.
+/// Slides the movie panel in and out on local y and starts or stops the intro movie.
 /// </summary>
 public class MoviePageCtrl : MonoBehaviour
 {
 
-    private bool isHide = false;
+    private bool isShown = false;
     private RectTransform uiBG;
 
     public Button _closeBtn;
@@ -17,8 +16,8 @@ public class MoviePageCtrl : MonoBehaviour
     private ARObjUICtrl _objUI;
     public IntroMoviePage_M _introMoviePage;
 
-    private float beginPosX = 720f;
-    private float endPoxX = 0;
+    private float beginPosY = 720f;
+    private float endPosY = 0;
 
     public float m_AnimTime = 0.4f;
     public AnimationCurve m_FadeCurve;
@@ -37,7 +36,7 @@ public class MoviePageCtrl : MonoBehaviour
     private void CloseMoviePage()
     {
         // Only closes while the panel is shown, so a second tap during the slide-out does nothing.
-        if (isHide)
+        if (isShown)
         {
             if (_introMoviePage != null)
             {
@@ -50,9 +49,9 @@ public class MoviePageCtrl : MonoBehaviour
     public void MoviePageHandler()
     {
         // Guard prevents starting the movie and the slide-in twice.
-        if (!isHide)
+        if (!isShown)
         {
-            isHide = true;
+            isShown = true;
             StartCoroutine(FadeInUIBG());
             _introMoviePage.StartPlayMovie();
         }
@@ -62,9 +61,9 @@ public class MoviePageCtrl : MonoBehaviour
     {
         _objUI.ResumeARObjs();
         StartCoroutine(FadeOutUIBG());
-        // isHide is cleared before the slide-out finishes, so MoviePageHandler can start a
+        // isShown is cleared before the slide-out finishes, so MoviePageHandler can start a
         // slide-in that runs alongside it.
-        isHide = false;
+        isShown = false;
     }
 
     IEnumerator FadeInUIBG()
@@ -79,15 +78,15 @@ public class MoviePageCtrl : MonoBehaviour
             curvevalue = m_FadeCurve.Evaluate(ratio);
 
             Vector3 tempVector = uiBG.localPosition;
-            // Moves y from beginPosX (curve 0) to endPoxX (curve 1); with 720 and 0 a curve value
+            // Moves y from beginPosY (curve 0) to endPosY (curve 1); with 720 and 0 a curve value
             // of 0.5 gives 360.
-            tempVector.y = endPoxX - (1 - curvevalue) * (endPoxX - beginPosX);
+            tempVector.y = endPosY - (1 - curvevalue) * (endPosY - beginPosY);
             uiBG.localPosition = tempVector;
             yield return null;
         }
 
         // Snap to the exact end because the loop exits on time and may stop short of curve 1.
-        uiBG.localPosition = new Vector3(uiBG.localPosition.x, endPoxX, uiBG.localPosition.z);
+        uiBG.localPosition = new Vector3(uiBG.localPosition.x, endPosY, uiBG.localPosition.z);
     }
 
     IEnumerator FadeOutUIBG()
@@ -102,12 +101,12 @@ public class MoviePageCtrl : MonoBehaviour
             curvevalue = m_FadeCurve.Evaluate(ratio);
 
             Vector3 tempVector = uiBG.localPosition;
-            tempVector.y = beginPosX - (1 - curvevalue) * (beginPosX - endPoxX);
+            tempVector.y = beginPosY - (1 - curvevalue) * (beginPosY - endPosY);
             uiBG.localPosition = tempVector;
             yield return null;
         }
 
-        uiBG.localPosition = new Vector3(uiBG.localPosition.x, beginPosX, uiBG.localPosition.z);
+        uiBG.localPosition = new Vector3(uiBG.localPosition.x, beginPosY, uiBG.localPosition.z);
     }
 
 }

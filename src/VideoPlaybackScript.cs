@@ -111,9 +111,6 @@ public class VideoPlaybackScript : MonoBehaviour
                     // it before its pointer is passed.
                     mVideoPlayer.SetVideoTexturePtr(mVideoTexture.GetNativeTexturePtr());
 
-                    int iVideoWidth = mVideoPlayer.GetVideoWidth();
-                    int iVideoHeight = mVideoPlayer.GetVideoHeight();
-
                     // Seek to the last stored position
                     if (mSeekPosition > 0.0f)
                     {
@@ -143,11 +140,10 @@ public class VideoPlaybackScript : MonoBehaviour
             return false;
         }
 
-        // The local shadows the field. An already playing clip returns true without calling Play
-        // again.
-        VideoPlayerHelper.MediaState mCurrentState = mVideoPlayer.GetStatus();
-        if (mCurrentState == VideoPlayerHelper.MediaState.PLAYING ||
-            mCurrentState == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
+        // An already playing clip returns true without calling Play again.
+        VideoPlayerHelper.MediaState state = mVideoPlayer.GetStatus();
+        if (state == VideoPlayerHelper.MediaState.PLAYING ||
+            state == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
         {
             return true;
         }
@@ -180,25 +176,25 @@ public class VideoPlaybackScript : MonoBehaviour
     {
         if (mVideoPlayer != null)
         {
-            VideoPlayerHelper.MediaState mCurrentState = mVideoPlayer.GetStatus();
-            if (mCurrentState == VideoPlayerHelper.MediaState.PLAYING ||
-                mCurrentState == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
+            VideoPlayerHelper.MediaState state = mVideoPlayer.GetStatus();
+            if (state == VideoPlayerHelper.MediaState.PLAYING ||
+                state == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
             {
                 return 1;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.ERROR || mCurrentState == VideoPlayerHelper.MediaState.NOT_READY)
+            else if (state == VideoPlayerHelper.MediaState.ERROR || state == VideoPlayerHelper.MediaState.NOT_READY)
             {
                 return -3;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.STOPPED || mCurrentState == VideoPlayerHelper.MediaState.READY)
+            else if (state == VideoPlayerHelper.MediaState.STOPPED || state == VideoPlayerHelper.MediaState.READY)
             {
                 return -2;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.REACHED_END)
+            else if (state == VideoPlayerHelper.MediaState.REACHED_END)
             {
                 return -1;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.PAUSED)
+            else if (state == VideoPlayerHelper.MediaState.PAUSED)
             {
                 return 0;
             }
@@ -222,11 +218,11 @@ public class VideoPlaybackScript : MonoBehaviour
             if (isPlayableOnTexture)
             {
                 // UpdateVideoData pushes the next frame into the texture and returns the state.
-                // The local shadows the field, which is updated below only on a change.
-                VideoPlayerHelper.MediaState mCurrentState = mVideoPlayer.UpdateVideoData();
+                // The field is updated below only on a change.
+                VideoPlayerHelper.MediaState state = mVideoPlayer.UpdateVideoData();
 
-                if (mCurrentState == VideoPlayerHelper.MediaState.PLAYING ||
-                    mCurrentState == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
+                if (state == VideoPlayerHelper.MediaState.PLAYING ||
+                    state == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
                 {
                     // The frame is written by native code outside Unity, so Unity's cached GL
                     // state is discarded while playing.
@@ -234,11 +230,11 @@ public class VideoPlaybackScript : MonoBehaviour
                 }
 
                 // Set the state only if it has changed
-                if (mCurrentState != this.mCurrentState)
+                if (state != mCurrentState)
                 {
-                    HandleStateChange(mCurrentState);
+                    HandleStateChange(state);
 
-                    this.mCurrentState = mCurrentState;
+                    mCurrentState = state;
                 }
 
                 // Update video texture
@@ -246,20 +242,20 @@ public class VideoPlaybackScript : MonoBehaviour
             }
             else
             {
-                VideoPlayerHelper.MediaState mCurrentState = mVideoPlayer.GetStatus();
+                VideoPlayerHelper.MediaState state = mVideoPlayer.GetStatus();
 
-                if (mCurrentState == VideoPlayerHelper.MediaState.PLAYING ||
-                    mCurrentState == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
+                if (state == VideoPlayerHelper.MediaState.PLAYING ||
+                    state == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
                 {
                     GL.InvalidateState();
                 }
 
                 // Set the state only if it has changed
-                if (mCurrentState != this.mCurrentState)
+                if (state != mCurrentState)
                 {
-                    HandleStateChange(mCurrentState);
+                    HandleStateChange(state);
 
-                    this.mCurrentState = mCurrentState;
+                    mCurrentState = state;
                 }
                 return null;
             }

@@ -84,9 +84,9 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
             return false;
         }
 
-        VideoPlayerHelper.MediaState mCurrentState = mVideoPlayer.GetStatus();
-        if (mCurrentState == VideoPlayerHelper.MediaState.PLAYING ||
-            mCurrentState == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
+        VideoPlayerHelper.MediaState state = mVideoPlayer.GetStatus();
+        if (state == VideoPlayerHelper.MediaState.PLAYING ||
+            state == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
         {
             return true;
         }
@@ -107,29 +107,29 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
     {
         if (mVideoPlayer != null)
         {
-            VideoPlayerHelper.MediaState mCurrentState = mVideoPlayer.GetStatus();
-            if (mCurrentState == VideoPlayerHelper.MediaState.PLAYING ||
-                mCurrentState == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
+            VideoPlayerHelper.MediaState state = mVideoPlayer.GetStatus();
+            if (state == VideoPlayerHelper.MediaState.PLAYING ||
+                state == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
             {
                 return 1;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.ERROR)
+            else if (state == VideoPlayerHelper.MediaState.ERROR)
             {
                 return -4;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.NOT_READY)
+            else if (state == VideoPlayerHelper.MediaState.NOT_READY)
             {
                 return -3;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.STOPPED || mCurrentState == VideoPlayerHelper.MediaState.READY)
+            else if (state == VideoPlayerHelper.MediaState.STOPPED || state == VideoPlayerHelper.MediaState.READY)
             {
                 return -2;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.REACHED_END)
+            else if (state == VideoPlayerHelper.MediaState.REACHED_END)
             {
                 return -1;
             }
-            else if (mCurrentState == VideoPlayerHelper.MediaState.PAUSED)
+            else if (state == VideoPlayerHelper.MediaState.PAUSED)
             {
                 return 0;
             }
@@ -172,10 +172,10 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
         {
             if (isPlayableOnTexture)
             {
-                VideoPlayerHelper.MediaState mCurrentState = mVideoPlayer.UpdateVideoData();
+                VideoPlayerHelper.MediaState state = mVideoPlayer.UpdateVideoData();
 
-                if (mCurrentState == VideoPlayerHelper.MediaState.PLAYING ||
-                    mCurrentState == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
+                if (state == VideoPlayerHelper.MediaState.PLAYING ||
+                    state == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
                 {
                     // Frames are written by native code outside Unity, so Unity's cached GL state
                     // is discarded while playing.
@@ -183,31 +183,31 @@ public class VideoPlaybackScript_Alt : MonoBehaviour
                 }
 
                 // Set the state only if it has changed
-                if (mCurrentState != this.mCurrentState)
+                if (state != mCurrentState)
                 {
-                    HandleStateChange(mCurrentState);
+                    HandleStateChange(state);
 
-                    this.mCurrentState = mCurrentState;
+                    mCurrentState = state;
                 }
 
                 return mVideoTexture;
             }
             else
             {
-                VideoPlayerHelper.MediaState mCurrentState = mVideoPlayer.GetStatus();
+                VideoPlayerHelper.MediaState state = mVideoPlayer.GetStatus();
 
-                if (mCurrentState == VideoPlayerHelper.MediaState.PLAYING ||
-                    mCurrentState == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
+                if (state == VideoPlayerHelper.MediaState.PLAYING ||
+                    state == VideoPlayerHelper.MediaState.PLAYING_FULLSCREEN)
                 {
                     GL.InvalidateState();
                 }
 
                 // Set the state only if it has changed
-                if (mCurrentState != this.mCurrentState)
+                if (state != mCurrentState)
                 {
-                    HandleStateChange(mCurrentState);
+                    HandleStateChange(state);
 
-                    this.mCurrentState = mCurrentState;
+                    mCurrentState = state;
                 }
                 return null;
             }
