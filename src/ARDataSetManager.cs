@@ -25,8 +25,6 @@ public class ARDataSetManager : MonoBehaviour
     IEnumerator LoadDataSetGroup()
     {
         DataSetGroup dataSetGroup = new DataSetGroup();
-
-        dataSetGroup = new DataSetGroup();
         dataSetGroup.ID = 0;
         dataSetGroup.Name = "Demo_Anhui";
         m_dataSetGroup.Add(dataSetGroup);

@@ -96,7 +96,7 @@ public class ARInfoPanelManager : MutexPanelBase
                                   0,
                                   RenderTextureFormat.ARGB32);
         CreateBlankPage();
-        CreateBlackTitle();
+        CreateBlankTitle();
         m_ImgPanel.texture = m_RT;
 
         // GetTouchRect moved the panel to the show position, so the panel is put back at the
@@ -127,7 +127,7 @@ public class ARInfoPanelManager : MutexPanelBase
         Graphics.Blit(m_BlankTex, m_RT, m_CombineMat);
     }
 
-    private void CreateBlackTitle()
+    private void CreateBlankTitle()
     {
         m_InfoTitleImg.sprite = Sprite.Create(m_BlankTex,
             new Rect(0.0f, 0.0f, m_BlankTex.width, m_BlankTex.height), new Vector2(0.5f, 0.5f));
@@ -320,7 +320,7 @@ public class ARInfoPanelManager : MutexPanelBase
         else
         {
             CreateBlankPage();
-            CreateBlackTitle();
+            CreateBlankTitle();
         }
     }
 

@@ -5,7 +5,7 @@ public class ARIntroParticleManager : MonoBehaviour
 {
 	public GameObject m_ParticlePrefab;
 	
-	private GameObject m_particleObjs;
+	private GameObject m_particleObj;
 
 	// Use this for initialization
 	private void Start ()
@@ -19,20 +19,19 @@ public class ARIntroParticleManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator InstantiateObjsAtStart ()
 	{
-		m_particleObjs = GameObject.Instantiate (m_ParticlePrefab) as GameObject;
-		m_particleObjs.transform.localPosition = Vector3.zero;
-		m_particleObjs.transform.localRotation = Quaternion.identity;
-		m_particleObjs.transform.localScale	= Vector3.one;
+		m_particleObj = GameObject.Instantiate (m_ParticlePrefab);
+		m_particleObj.transform.localPosition = Vector3.zero;
+		m_particleObj.transform.localRotation = Quaternion.identity;
+		m_particleObj.transform.localScale	= Vector3.one;
 		yield return null;
-		m_particleObjs.SetActive(false);
+		m_particleObj.SetActive(false);
 	}
 
 	public void PlayParticleEff (int index ,GameObject rootObj)
 	{
-		// Only index 0 passes; any other index plays nothing.
-		if (index <= 0 && index >= 0)
+		if (index == 0)
 		{
-			m_particleObjs.GetComponent<ARIntroParticleScript> ().StartParticle (rootObj);
+			m_particleObj.GetComponent<ARIntroParticleScript> ().StartParticle (rootObj);
 		}
 	}
 }

@@ -11,7 +11,7 @@ public class ARObjCommentaryClass : MonoBehaviour
 	public AudioSource[] m_CommAudios;
 	public int[] m_AudioLocale;
 	
-	private Dictionary<int, int> m_AudioLocalMapping = new Dictionary<int, int>();
+	private Dictionary<int, int> m_AudioLocaleMapping = new Dictionary<int, int>();
 	private int m_CurrentPlaySourceIndex = -1;
 	private float m_AudioLength;
 	private float m_LastTimePlay;
@@ -19,12 +19,12 @@ public class ARObjCommentaryClass : MonoBehaviour
 	// Use this for initialization
 	private void Awake ()
 	{
-		m_AudioLocalMapping.Clear();
+		m_AudioLocaleMapping.Clear();
 		int validCount = m_CommAudios.Length >= m_AudioLocale.Length ? m_AudioLocale.Length : m_CommAudios.Length;
 		for (int i = 0; i < validCount; ++i)
 		{
 			// A duplicate locale in m_AudioLocale throws here.
-			m_AudioLocalMapping.Add(m_AudioLocale[i], i);
+			m_AudioLocaleMapping.Add(m_AudioLocale[i], i);
 		}
 		m_AudioLength = 0.0f;
 	}
@@ -53,11 +53,11 @@ public class ARObjCommentaryClass : MonoBehaviour
 	public int PlayVoice(int localeID, bool bForceReplay, int defaultlocale)
 	{
 		// Do not have voice in this locale
-		if (m_AudioLocalMapping.ContainsKey(localeID) == false)
+		if (m_AudioLocaleMapping.ContainsKey(localeID) == false)
 		{
 			// Do not contain default locale voice, stop current voice and return -1
 			// Contain default locale voice, call PlayVoice with default local
-			if (m_AudioLocalMapping.ContainsKey(defaultlocale) == false)
+			if (m_AudioLocaleMapping.ContainsKey(defaultlocale) == false)
 			{
 				if (m_CurrentPlaySourceIndex >= 0)
 				{
@@ -71,7 +71,7 @@ public class ARObjCommentaryClass : MonoBehaviour
 		}
 
 		// Have voice in this locale
-		int audioIndex = m_AudioLocalMapping[localeID];
+		int audioIndex = m_AudioLocaleMapping[localeID];
 		// In playing
 		float currentTime = Time.time;
 		// Whether the clip is playing is judged by the recorded start time and clip length, not
@@ -96,7 +96,7 @@ public class ARObjCommentaryClass : MonoBehaviour
 
 	public bool HasLocaleContent(int locale)
 	{
-		if (m_AudioLocalMapping.ContainsKey(locale) == false)
+		if (m_AudioLocaleMapping.ContainsKey(locale) == false)
 		{
 			return false;
 		}

@@ -31,7 +31,7 @@ public class ARObjInfoPanel : MonoBehaviour
 	#endregion
 	
 	#region public functions
-	// called by ARObjPool.InitARObj()
+	// called by ARObjScript.Reset()
 	public void InitPages( int id )
 	{
 		// init var
@@ -42,11 +42,6 @@ public class ARObjInfoPanel : MonoBehaviour
 		m_PageTex2ID			= Shader.PropertyToID( "_PageTex2" );
 		m_PagePropertiesID		= Shader.PropertyToID( "_PageProperties");
 
-		// This clamped count is not used afterwards. The length check below decides instead.
-		int count				= m_Pages.Length;
-		count					= count > m_PageIndex.Length ? m_PageIndex.Length : count;
-		count					= count > m_LocaleIndex.Length ? m_LocaleIndex.Length : count;
-		
 		m_PageMapping.Clear();
 		m_LocalePageNumf.Clear();
 		
@@ -79,7 +74,7 @@ public class ARObjInfoPanel : MonoBehaviour
 		        });
 			
 			// get page number
-			m_LocalePageNumf.Add( iter.Key, Convert.ToSingle( iter.Value.Count ) );
+			m_LocalePageNumf.Add( iter.Key, iter.Value.Count );
 		}
 	}
 	
@@ -144,19 +139,19 @@ public class ARObjInfoPanel : MonoBehaviour
 	}
 	
 	// title image source
-	public void GetRollTitle( int locale, Texture2D blacktex, Texture2D titleTex, ref Image titleImg )
+	public void GetRollTitle( int locale, Texture2D blanktex, Texture2D titleTex, ref Image titleImg )
 	{
 		// check locale support
 		if ( !m_PageMapping.ContainsKey( locale ) )
 		{
 			// A new sprite is created on every call.
-			titleImg.GetComponent<Image>().sprite	= Sprite.Create( blacktex, 
-			                                                        new Rect( 0.0f, 0.0f, blacktex.width, blacktex.height ), 
+			titleImg.sprite	= Sprite.Create( blanktex, 
+			                                                        new Rect( 0.0f, 0.0f, blanktex.width, blanktex.height ), 
 			                                                        new Vector2( 0.5f, 0.5f ) );
 		}
 		else
 		{
-			titleImg.GetComponent<Image>().sprite	= Sprite.Create( titleTex, 
+			titleImg.sprite	= Sprite.Create( titleTex, 
 			                                                        new Rect( 0.0f, 0.0f, titleTex.width, titleTex.height ), 
 			                                                        new Vector2( 0.5f, 0.5f ) );
 		}

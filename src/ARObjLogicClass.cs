@@ -53,7 +53,7 @@ public class ARObjLogicClass : MonoBehaviour
 	#endregion
 	
 	#region public functions
-	// called by ARObjPool.InitARObj()
+	// called by ARObjScript.Reset()
 	public void InitStateLogic()
 	{
 		// set default action

@@ -32,11 +32,11 @@ public class ARObjUICtrl : MonoBehaviour {
 	Vector3 hidePos=new Vector3(0,-90f,0);
 	Vector3 displayPos=new Vector3(0,65f,0);
 	/// <summary>
-	/// These fields are used as Y positions, not as a vector: y (-305) is the shown height and x
-	/// (-600) and z (-450) are off-screen heights.
+	/// The components of this field are used as Y positions, not as a vector: y (-305) is the shown
+	/// height and x (-600) and z (-450) are off-screen heights.
 	/// </summary>
 	Vector3 _btnPos=new Vector3(-600f,-305f,-450f);
-	float endPoxX=30f,beginPosX=-124.5f;
+	float endPosX=30f,beginPosX=-124.5f;
 	void Awake(){
 		// Listeners are cleared first so a second Awake call cannot leave a button firing twice.
 		_btn1.onClick.RemoveAllListeners();
@@ -343,9 +343,9 @@ public class ARObjUICtrl : MonoBehaviour {
 			curvevalue=m_FadeCurve.Evaluate(ratio);
 			
 			Vector3 tempVector=uiBG.localPosition;
-			// At curve 0, x equals endPoxX (30); at curve 1, x equals beginPosX (-124.5). The last
+			// At curve 0, x equals endPosX (30); at curve 1, x equals beginPosX (-124.5). The last
 			// line snaps to beginPosX in case the final frame stops short.
-			tempVector.x=beginPosX-(1-curvevalue)*(beginPosX-endPoxX);
+			tempVector.x=beginPosX-(1-curvevalue)*(beginPosX-endPosX);
 			uiBG.localPosition=tempVector;
 			
 			yield return null;
@@ -360,12 +360,12 @@ public class ARObjUICtrl : MonoBehaviour {
 			ratio=(Time.time-starttime)/m_AnimTime;
 			curvevalue=m_FadeCurve.Evaluate(ratio);
 			Vector3 tempVector=uiBG.localPosition;
-			// This mirrors FadeInUIBG and ends exactly at endPoxX (30).
-			tempVector.x=endPoxX-(1-curvevalue)*(endPoxX-beginPosX);
+			// This mirrors FadeInUIBG and ends exactly at endPosX (30).
+			tempVector.x=endPosX-(1-curvevalue)*(endPosX-beginPosX);
 			uiBG.localPosition=tempVector;
 			
 			yield return null;
 		}
-		uiBG.localPosition=new Vector3(endPoxX,uiBG.localPosition.y,uiBG.localPosition.z);
+		uiBG.localPosition=new Vector3(endPosX,uiBG.localPosition.y,uiBG.localPosition.z);
 	}
 }

@@ -44,15 +44,12 @@ public class CaoZuoPanelCtrl : MonoBehaviour {
         float starttime = Time.time;
         float ratio = 0.0f;
         float curvevalue = 0.0f;
-        float tmp = 0f;
         while (Time.time - starttime < m_FadeTime)
         {
             ratio = (Time.time - starttime) / m_FadeTime;
             curvevalue = m_FadeCurve.Evaluate(ratio);
-            // This reduces to alpha = curve value, so the curve should run from 0 to 1 over ratio
-            // 0..1.
-            tmp = 1f - ((1 - curvevalue) * 1);
-            m_CanvasGroup.alpha = tmp;
+            // The curve should run from 0 to 1 over ratio 0..1.
+            m_CanvasGroup.alpha = curvevalue;
             yield return null;
         }
         // Snaps to fully visible because the last frame can end before ratio reaches 1.
@@ -65,15 +62,12 @@ public class CaoZuoPanelCtrl : MonoBehaviour {
         float starttime = Time.time;
         float ratio = 0.0f;
         float curvevalue = 0.0f;
-        float tmp = 0f;
         while (Time.time - starttime < m_FadeTime)
         {
             ratio = (Time.time - starttime) / m_FadeTime;
             curvevalue = m_FadeCurve.Evaluate(ratio);
-            // This reduces to alpha = 1 - curve value, so the same curve that fades in here fades
-            // out.
-            tmp = 0f - ((1 - curvevalue) * -1);
-            m_CanvasGroup.alpha = tmp;
+            // The same curve that fades in here fades out.
+            m_CanvasGroup.alpha = 1 - curvevalue;
             yield return null;
         }
         m_CanvasGroup.alpha = 0.0f;

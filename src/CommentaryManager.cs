@@ -75,10 +75,10 @@ public class CommentaryManager : MonoBehaviour {
     public void ChangeLocale()
     {
 
-        int _templanguagecode = Singleton<Toolbox>.Instance.GetLocale();
-        if (m_CurrentLocale != _templanguagecode)
+        int locale = Singleton<Toolbox>.Instance.GetLocale();
+        if (m_CurrentLocale != locale)
         {
-            m_CurrentLocale = _templanguagecode;
+            m_CurrentLocale = locale;
             if (m_CurrentCommSound != null)
             {
                 // Stops the voice but keeps the source, so ReplaySound can start it in the new

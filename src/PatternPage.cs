@@ -87,7 +87,7 @@ public class PatternPage : PageBaseClass
     {
         // Only listeners added at runtime are removed; ones set in the Inspector stay.
         m_CloseButton.onClick.RemoveAllListeners();
-        m_CloseButton.onClick.AddListener(new UnityEngine.Events.UnityAction(CloseWindow));
+        m_CloseButton.onClick.AddListener(CloseWindow);
     }
 
     void SetInnerImage(int index)
@@ -140,7 +140,6 @@ public class PatternPage : PageBaseClass
         float starttime = Time.time;
         float ratio = 0;
         float curvevalue = 0;
-        float start = 1;
         m_CanvasGroup.interactable = false;
         m_CanvasGroup.alpha = 1;
         while (Time.time < starttime + m_AnimTime)
@@ -148,8 +147,7 @@ public class PatternPage : PageBaseClass
             ratio = (Time.time - starttime) / m_AnimTime;
             curvevalue = m_MovingCurve.Evaluate(ratio);
             // Fade-out plays the same curve inverted: alpha = 1 - curve(ratio).
-            curvevalue = start - curvevalue;
-            m_CanvasGroup.alpha = curvevalue;
+            m_CanvasGroup.alpha = 1 - curvevalue;
             yield return null;
         }
         m_CanvasGroup.alpha = 0;
