@@ -37,7 +37,7 @@ public class ARObjCloneManager : MonoBehaviour {
     private void Start()
     {
         // Requires the parent to carry a Camera; the rocket and DPC interactions depend on it.
-        _parentCam = base.transform.parent.GetComponent<Camera>();
+        _parentCam = transform.parent.GetComponent<Camera>();
     }
 
     /// <summary>
@@ -53,13 +53,12 @@ public class ARObjCloneManager : MonoBehaviour {
         m_Bomber = Instantiate(feijiPrefab, transform.localPosition, Quaternion.identity) as GameObject;
         isHideBomber = false;
         m_Bomber.transform.forward = transform.parent.right;
-        Vector3 cameraForward = transform.parent.transform.forward;
+        Vector3 cameraForward = transform.parent.forward;
         // The camera forward is flattened onto the ground plane so the copy sits level, 4 units
         // out from the world origin. When the camera looks straight down or up, the flattened
         // vector is zero and the copy is placed at the origin.
-        Vector3 cam = new Vector3(cameraForward.x, 0f, cameraForward.z);
-        Vector3 tmp = Vector3.Normalize(cam);
-        m_Bomber.transform.position = tmp * 4f;
+        Vector3 flatForward = new Vector3(cameraForward.x, 0f, cameraForward.z);
+        m_Bomber.transform.position = Vector3.Normalize(flatForward) * 4f;
     }
 
     public void HideBomber()
@@ -87,10 +86,9 @@ public class ARObjCloneManager : MonoBehaviour {
         {
            m_Bomber.SetActive(true);
             m_Bomber.transform.forward = transform.parent.right;
-           Vector3 cameraForward = transform.parent.transform.forward;
-            Vector3 cam = new Vector3(cameraForward.x, 0f, cameraForward.z);
-             Vector3 tmp = Vector3.Normalize(cam);
-            m_Bomber.transform.position = tmp * 4f;
+           Vector3 cameraForward = transform.parent.forward;
+            Vector3 flatForward = new Vector3(cameraForward.x, 0f, cameraForward.z);
+            m_Bomber.transform.position = Vector3.Normalize(flatForward) * 4f;
         isHideBomber = false;
         }
     }
@@ -123,7 +121,7 @@ public class ARObjCloneManager : MonoBehaviour {
 
     public void DisplayTKMK()
     {
-        m_tkmk.gameObject.SetActive(true);
+        m_tkmk.SetActive(true);
     }
 
     IEnumerator CloneTKMKDelay()
@@ -140,7 +138,7 @@ public class ARObjCloneManager : MonoBehaviour {
     {
         // The interaction state is reset before hiding, so the next DisplayTKMK starts clean.
         m_TKMKInteract.InitTKMK();
-        m_tkmk.gameObject.SetActive(false);
+        m_tkmk.SetActive(false);
     }
 
     public void TKMKVacuum()
@@ -177,15 +175,14 @@ public class ARObjCloneManager : MonoBehaviour {
     IEnumerator DisplayHuoJianDelay()
     {
         yield return new WaitForSeconds(0.1f);
-        m_HuoJian.gameObject.SetActive(true);
+        m_HuoJian.SetActive(true);
         //设置火箭固有属性信息
-        Vector3 cameraForward = transform.parent.transform.forward;
-        Vector3 cam = new Vector3(cameraForward.x, 0f, cameraForward.z);
-        Vector3 tmp = Vector3.Normalize(cam);
+        Vector3 cameraForward = transform.parent.forward;
+        Vector3 flatForward = new Vector3(cameraForward.x, 0f, cameraForward.z);
         // Unlike the bomber, the rocket faces along the flattened camera view and is placed 40
         // units out.
-        m_HuoJian.transform.forward = cam;
-        m_HuoJian.transform.position = tmp * 40f;
+        m_HuoJian.transform.forward = flatForward;
+        m_HuoJian.transform.position = Vector3.Normalize(flatForward) * 40f;
     }
 
     IEnumerator CloneHuoJianDelay()
@@ -193,7 +190,7 @@ public class ARObjCloneManager : MonoBehaviour {
         yield return new WaitForSeconds(0.1f);
         // Each call creates a new rocket and replaces the references, and the previous instance is
         // never destroyed.
-        m_HuoJian = Instantiate(huojianPrefab, this.transform.localPosition, Quaternion.identity) as GameObject;
+        m_HuoJian = Instantiate(huojianPrefab, transform.localPosition, Quaternion.identity) as GameObject;
         m_HuoJianInteract = m_HuoJian.GetComponent<HuoJianInteract>();
         if (m_HuoJianInteract != null)
         {
@@ -201,11 +198,10 @@ public class ARObjCloneManager : MonoBehaviour {
             m_HuoJianInteract.GetAnchor(m_TitlePanelAnchor);
         }
         //设置火箭固有属性信息
-        Vector3 cameraForward = transform.parent.transform.forward;
-        Vector3 cam = new Vector3(cameraForward.x, 0f, cameraForward.z);
-        Vector3 tmp = Vector3.Normalize(cam);
-        m_HuoJian.transform.forward = cam;
-        m_HuoJian.transform.position = tmp * 40f;
+        Vector3 cameraForward = transform.parent.forward;
+        Vector3 flatForward = new Vector3(cameraForward.x, 0f, cameraForward.z);
+        m_HuoJian.transform.forward = flatForward;
+        m_HuoJian.transform.position = Vector3.Normalize(flatForward) * 40f;
     }
 
     public void HideHuoJian()
@@ -214,7 +210,7 @@ public class ARObjCloneManager : MonoBehaviour {
         {
             m_HuoJianInteract.InitHuoJianState();
         }
-        m_HuoJian.gameObject.SetActive(false);
+        m_HuoJian.SetActive(false);
     }
 
     public void FireHuoJian()
@@ -234,7 +230,7 @@ public class ARObjCloneManager : MonoBehaviour {
 
     public void DisplayDPC()
     {
-        m_DPC.gameObject.SetActive(true);
+        m_DPC.SetActive(true);
         if (m_DPCInteract != null)
         {
             m_DPCInteract.DisplayAnchor();
@@ -258,7 +254,7 @@ public class ARObjCloneManager : MonoBehaviour {
         {
             m_DPCInteract.InitState();
         }
-        m_DPC.gameObject.SetActive(false);
+        m_DPC.SetActive(false);
     }
 
 }

@@ -94,11 +94,6 @@ public class AlphaCtrl : MonoBehaviour {
             if (_coreColor.a > 0.99f)
             {
                 isChange = 2;
-                int a = 50;
-                if (a > 0)
-                {
-                    a--;
-                }
                 // Puts the opaque material back once fully faded in.
                 m_Core.GetComponent<Renderer>().sharedMaterial = m_CoreMat;
             }
@@ -110,11 +105,6 @@ public class AlphaCtrl : MonoBehaviour {
             if (_shellColor.a > 0.99f)
             {
                 isChange = 0;
-                int b = 50;
-                if (b > 0)
-                {
-                    b--;
-                }
                 m_Shell.GetComponent<Renderer>().sharedMaterial = m_ShellMat;
             }
         }

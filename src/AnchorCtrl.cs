@@ -10,30 +10,30 @@ public class AnchorCtrl : MonoBehaviour {
 	public float smallX;
 	
 	
-	Vector3 tmp = Vector3.zero;
+	Vector3 scale = Vector3.zero;
 	
 	bool ischange;
 	
 	// Use this for initialization
 	void Start () {
-		tmp = transform.localScale;
+		scale = transform.localScale;
 	}
 	
 	// Update is called once per frame
 	void Update () {
 		if(!ischange){
-			tmp.x += Time.deltaTime * speed;
-			tmp.y += Time.deltaTime * speed;
-			transform.localScale = tmp;
+			scale.x += Time.deltaTime * speed;
+			scale.y += Time.deltaTime * speed;
+			transform.localScale = scale;
 			
 			if(transform.localScale.x / bigX >= 1){
 				ischange = true;
 			}
 		}
 		else{
-			tmp.x -= Time.deltaTime * speed;
-			tmp.y -= Time.deltaTime * speed;
-			transform.localScale = tmp;
+			scale.x -= Time.deltaTime * speed;
+			scale.y -= Time.deltaTime * speed;
+			transform.localScale = scale;
 			
 			if(transform.localScale.x / smallX <= 1){
 				ischange = false;

@@ -15,7 +15,7 @@ public class DPCAnchor : MonoBehaviour{
 		_dpcInteract = m_transform.root.GetComponent<DPCInteract>();
 		// The world position is copied once at Start, so moving the anchor later won't change the
 		// car's destination.
-		_selfPos = new Vector3(m_transform.position.x,m_transform.position.y,m_transform.position.z);
+		_selfPos = m_transform.position;
 	}
 	
 	void OnMouseDown(){

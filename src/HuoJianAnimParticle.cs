@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the rocket stages. Public steps are called from outside, and private steps are chained
-/// through Invoke delays.
+/// through Invoke delays. Needs at least 9 HuoJianObjs, 7 m_WeinXingObjs, 6 m_fires, 4 m_smokes
+/// and 9 audio sources.
 /// </summary>
 public class HuoJianAnimParticle : MonoBehaviour {
 	public ParticleSystem[] m_fires;
@@ -10,9 +11,6 @@ public class HuoJianAnimParticle : MonoBehaviour {
 	public Transform[] HuoJianObjs;       //火箭模型隐藏
 	public Transform[] m_WeinXingObjs;    //隐藏火箭尾箭模型
 	
-	/// <summary>
-	/// Needs at least 9 HuoJianObjs, 7 m_WeinXingObjs, 6 m_fires, 4 m_smokes and 9 audio sources.
-	/// </summary>
 	private int animIndex;                 //动画状态标记
 	private Animator anim;
     public HuoJianPanelCtrls _huojianPanel;

@@ -30,7 +30,7 @@ public class HuoJianInteract : MonoBehaviour{
 	// Use this for initialization
 	void Start () {
 		m_smoke = m_Smoke.GetComponent<ParticleSystem>();
-		m_HuoJian = m_Rock.GetComponent<Transform>();
+		m_HuoJian = m_Rock;
 		// The starting local pose is kept so InitHuoJianState and StayInSky can restore it.
 		_huojianRotate = m_HuoJian.localRotation;
 		_huojianLocalPos = m_HuoJian.localPosition;

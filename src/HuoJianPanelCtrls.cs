@@ -44,13 +44,13 @@ public class HuoJianPanelCtrls : MonoBehaviour
             if (isShowPanel)
             {
                 // GetAnchor must have run before isShowPanel turns true.
-                _titlePanels[id].transform.position = _fllowTarget.position;
-                _titlePanels[id].transform.rotation = _fllowTarget.rotation;
+                _titlePanels[id].position = _fllowTarget.position;
+                _titlePanels[id].rotation = _fllowTarget.rotation;
             }
             else
             {
-                _titlePanels[id].transform.localPosition = Vector3.zero;
-                _titlePanels[id].transform.localRotation = Quaternion.identity;
+                _titlePanels[id].localPosition = Vector3.zero;
+                _titlePanels[id].localRotation = Quaternion.identity;
             }
         }
     }

@@ -78,7 +78,7 @@ public class RouteManager : MonoBehaviour
                 // walk ends.
                 if (m_WalkingIndex >= m_WayPoints.Count - 2)
                 {
-                    m_MovingMark.gameObject.transform.position = NextPos;
+                    m_MovingMark.transform.position = NextPos;
 
                     m_Stat = 0;
                     m_HuoJianInteract.StayInSky();
@@ -107,9 +107,9 @@ public class RouteManager : MonoBehaviour
             }
 
             // ratio 1 puts the marker at CurrentPos and 0 at NextPos.
-            m_MovingMark.gameObject.transform.position = Vector3.Lerp(NextPos, CurrentPos, ratio);
-            m_MovingMark.gameObject.transform.rotation = Quaternion.Lerp(m_MovingMark.gameObject.transform.rotation,
-                                                                         Quaternion.LookRotation(NextPos- m_MovingMark.gameObject.transform.transform.position),
+            m_MovingMark.transform.position = Vector3.Lerp(NextPos, CurrentPos, ratio);
+            m_MovingMark.transform.rotation = Quaternion.Lerp(m_MovingMark.transform.rotation,
+                                                                         Quaternion.LookRotation(NextPos- m_MovingMark.transform.position),
                                                                          rotateSpeed * Time.deltaTime);
 
 
