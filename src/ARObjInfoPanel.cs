@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using System;
 using UnityEngine.UI;
 
 /// <summary>
@@ -146,14 +145,14 @@ public class ARObjInfoPanel : MonoBehaviour
 		{
 			// A new sprite is created on every call.
 			titleImg.sprite	= Sprite.Create( blanktex, 
-			                                                        new Rect( 0.0f, 0.0f, blanktex.width, blanktex.height ), 
-			                                                        new Vector2( 0.5f, 0.5f ) );
+			                                 new Rect( 0.0f, 0.0f, blanktex.width, blanktex.height ), 
+			                                 new Vector2( 0.5f, 0.5f ) );
 		}
 		else
 		{
 			titleImg.sprite	= Sprite.Create( titleTex, 
-			                                                        new Rect( 0.0f, 0.0f, titleTex.width, titleTex.height ), 
-			                                                        new Vector2( 0.5f, 0.5f ) );
+			                                 new Rect( 0.0f, 0.0f, titleTex.width, titleTex.height ), 
+			                                 new Vector2( 0.5f, 0.5f ) );
 		}
 	}
 	
